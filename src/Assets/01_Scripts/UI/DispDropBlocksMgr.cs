@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class DispDropBlocksMgr : DispNumMgr
+{
+	public float FONT_SIZE = 64;
+	public float FONT_SCALE = 0.45f;
+	uint PrevCount = 0xFFFFFFFF;
+    //--------------------------------------------------------------------------------
+    void Awake()
+    {
+        base.Awake();
+
+        BASE_FONT_SIZE = FONT_SIZE;
+        BASE_FONT_SCALE = FONT_SCALE;
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+        base.Start();
+
+        dispPoint(UserData.savedata.step_box);
+        PrevCount = UserData.savedata.step_box;
+    }
+    // Update is called once per frame
+    void Update()
+    {
+        if ( PrevCount != UserData.savedata.step_box )
+        {
+            dispPoint(UserData.savedata.step_box);
+            PrevCount = UserData.savedata.step_box;
+    }
+}
+}

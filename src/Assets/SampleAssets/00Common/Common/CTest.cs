@@ -1,0 +1,7 @@
+public class CTest
+{
+	public int	value;
+	private CTest()
+	{
+	}
+}
