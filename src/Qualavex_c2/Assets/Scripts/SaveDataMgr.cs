@@ -149,7 +149,7 @@ public class SaveDataMgr
             var text = "";
             MemoryStream decryptStream = new MemoryStream(cryptBytes);
             CryptoStream cryptStream = new CryptoStream(decryptStream, decrypt, CryptoStreamMode.Read);
-            cryptStream.Read(bytes, 0, bytes.Length);
+            cryptStream.ReadAtLeast(bytes, bytes.Length, false);
             text = Encoding.UTF8.GetString(bytes);   
             
             return text;

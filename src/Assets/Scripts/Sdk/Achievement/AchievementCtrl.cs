@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ElnebexGameCenter;
+using static ElnebexGameCenter;
 using Nex8Tracking;
 
 public class AchievementCtrl : SingletonMono<AchievementCtrl> {
@@ -107,11 +107,11 @@ public class AchievementCtrl : SingletonMono<AchievementCtrl> {
 
     public void Restore()
     {
-        if (!SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isSignin)
+        if (!SingletonMono<ElnebexGameCenter>.I().isSignin)
         {
             return;
         }
-        if (!SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().isLoadedAchievement)
+        if (!SingletonMono<ElnebexGameCenter>.I().isLoadedAchievement)
         {
             return;
         }
@@ -125,10 +125,10 @@ public class AchievementCtrl : SingletonMono<AchievementCtrl> {
                 {
                     break;
                 }
-                UnityEngine.SocialPlatforms.IAchievement achievement = SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().GetAchievementData(data.id);
+                UnityEngine.SocialPlatforms.IAchievement achievement = SingletonMono<ElnebexGameCenter>.I().GetAchievementData(data.id);
                 if (!achievement.completed)
                 {
-				    SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().UpdateAchivement(data.id, 100);
+				    SingletonMono<ElnebexGameCenter>.I().UpdateAchivement(data.id, 100);
                     Debug.Log("Achievement [" + achievement.id + "] Restore");
                 }
             }
@@ -145,7 +145,7 @@ public class AchievementCtrl : SingletonMono<AchievementCtrl> {
         AchieveData data = GetAchieveData(type, m_Indexs[type]);
         if ( data.border <= GetCurrentCount(type))
         {
-            SingletonMono<ElnebexGameCenter.ElnebexGameCenter>.I().UpdateAchivement(data.id, 100);
+            SingletonMono<ElnebexGameCenter>.I().UpdateAchivement(data.id, 100);
             m_Indexs[type]++;
         }
     }

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+// Plays one state of an Animator (by its name in a layer) and tells when that state has played to its end.
+public class AnimatorEx
+{
+    Animator m_Animator;
+    string m_LayerName;
+    string m_StateName = null;
+
+    public AnimatorEx(Animator animator, string layerName)
+    {
+        m_Animator = animator;
+        m_LayerName = layerName;
+    }
+
+    public void Play(string state)
+    {
+        m_StateName = m_LayerName + state;
+        m_Animator.enabled = true;
+        m_Animator.Play(m_StateName, -1, 0.0f);
+    }
+
+    public void Stop()
+    {
+        m_StateName = null;
+        m_Animator.enabled = false;
+    }
+
+    // nothing is playing, or the played state has reached its end
+    public bool isStable
+    {
+        get
+        {
+            if (m_StateName == null || !m_Animator.enabled)
+            {
+                return true;
+            }
+            AnimatorStateInfo info = m_Animator.GetCurrentAnimatorStateInfo(0);
+            return info.IsName(m_StateName) && info.normalizedTime >= 1.0f;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Nex8Tracking.Internal.Serialize
+{
+    public interface IJsonSerializer
+    {
+        string ToJsonString();
+    }
+}
