@@ -1,0 +1,82 @@
+// Job 9 driven through the host's start as a player would: the result screen after a run, then Retry.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ResultTests
+{
+    const string Result = "ResultScene/CanvasMain/ButtonRoot/";
+
+    static GameObject Go(string path)
+    {
+        return GameObject.Find(path);
+    }
+
+    // Plays a run that passes one flag and dies (D key), until the result screen is up.
+    static void PlayToResult()
+    {
+        HostGame.Do("click /TitleScene/Canvas/UI/btnPlay");
+        HostGame.Do("wait 4");
+        HostGame.Do("trigger enter Player STAGE_Flag0/STAGE_BasePoint/Block_Flag/flag");
+        HostGame.Do("wait 1");
+        HostGame.Do("key D");
+        HostGame.Do("wait 4");
+    }
+
+    [Fact]
+    public void Job9_ResultCountsRecordsSavesAndRetryGoesBackToTheTitle()
+    {
+        HostGame.Start();
+        Random.InitState(1);
+        HostGame.Do("wait 6");
+        var user = SingletonMono<UserData>.I();
+        UserData.savedata.gem = 100;
+        UserData.savedata.beginer_cnt = 5;              // no longer a beginner
+        user.Save();
+
+        // a new record: the high-score buttons (with Favorite), the distance mark, everything saved
+        PlayToResult();
+        uint distance = user.migration_length;
+        Assert.True(distance > 0);
+        Assert.Equal(distance.ToString(), HostGame.Shown(Go(Result + "PlayerUI/Distance_Score_Root")));
+        Assert.Equal(user.step_box.ToString(), HostGame.Shown(Go(Result + "PlayerUI/Box_Score_Root")));
+        Assert.Equal("1", HostGame.Shown(Go(Result + "PlayerUI/Gem_num_Root")));
+        Assert.NotNull(Go(Result + "PlayerUI/NewRecord_Distance"));
+        Assert.NotNull(Go(Result + "buttons_HighScore/FavoriteButton"));
+        Assert.Null(Go(Result + "buttons"));
+        var saved = SaveDataMgr.Load<UserData.SaveData>();
+        Assert.Equal(distance, saved.migration_length);
+        Assert.Equal(distance, saved.migration_length_prev);
+        Assert.Equal(1, saved.play_count);
+        Assert.Equal(1u, saved.flag_count);
+        Assert.Equal(101u, saved.gem);
+        Assert.Equal(6, saved.beginer_cnt);
+        Assert.Contains(HostGame.Log, l => l.Contains("[Social] score " + distance + " to leaderboard_journey"));
+        var zone = new[] { "morn", "day", "evening", "night" }[(int)user.GetGameTimeZone()];
+        Assert.Contains(Go(Result + "buttons_HighScore/RetryButton").GetComponent<Image>().sprite, Resources.LoadAll<Sprite>("Common/icon_" + zone));
+
+        HostGame.Do("click " + Result + "buttons_HighScore/RetryButton");
+        HostGame.Do("wait 2");
+        Assert.Null(Go("ResultScene"));
+        Assert.NotNull(Go("/TitleScene/Canvas/UI/btnPlay"));
+
+        // no record, far from the best (no continue offered): the plain buttons; the interstitial comes at Retry by score
+        UserData.savedata.migration_length = 100000;
+        UserData.savedata.intersticial_ads_score = 5;
+        user.Save();
+        PlayToResult();
+        Assert.Null(Go(Result + "PlayerUI/NewRecord_Distance"));
+        Assert.NotNull(Go(Result + "buttons/ShareButton"));
+        Assert.Null(Go(Result + "buttons_HighScore"));
+        Assert.Equal(2, UserData.savedata.play_count);
+        Assert.Equal(6, UserData.savedata.intersticial_ads_score);
+        int from = HostGame.Log.Count;
+        HostGame.Do("click " + Result + "buttons/RetryButton");
+        HostGame.Do("wait 2");
+        Assert.Contains(HostGame.Log.Skip(from), l => l.Contains("interstitial shown"));
+        Assert.Equal(0, SaveDataMgr.Load<UserData.SaveData>().intersticial_ads_score);
+        Assert.NotNull(Go("/TitleScene/Canvas/UI/btnPlay"));
+        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+    }
+}
