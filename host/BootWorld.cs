@@ -13,18 +13,21 @@ static class BootWorld
         global::Build.Go("Sound", Go<UserData>("UserData"), typeof(Sound));
 
         var banners = Go<BannerAdsMgr>("BannerAdsMgr");
-        Banner<BannerAdMobTop>(banners, AdPosition.Top, BannerAdmobBase.Size.SmartBanner);
+        // the top banners are unused (BannerAdsMgr registers no BannerTop): the scene holds them inactive
+        Banner<BannerAdMobTop>(banners, AdPosition.Top, BannerAdmobBase.Size.SmartBanner).SetActive(false);
         Banner<BannerAdMobBottom>(banners, AdPosition.Bottom, BannerAdmobBase.Size.SmartBanner);
         Banner<BannerAdMobRectangle>(banners, AdPosition.Center, BannerAdmobBase.Size.Rectangle);
-        global::Build.Go("BannerNendTop", banners, typeof(NendAdBanner), typeof(BannerNendTop));
+        global::Build.Go("BannerNendTop", banners, typeof(NendAdBanner), typeof(BannerNendTop)).SetActive(false);
         global::Build.Go("BannerNendBottom", banners, typeof(NendAdBanner), typeof(BannerNendBottom));
-        global::Build.Go("BannerNendRectangle", banners, typeof(NendAdBanner), typeof(BannerNendRectangle));
+        global::Build.Go("BannerNendRectangle", banners, typeof(NendAdBanner), typeof(BannerNendRectangle)).GetComponent<NendAdBanner>().automaticDisplay = false;
 
         var interstitials = Go<InterstitialAdsMgr>("InterstitialAdsMgr");
         global::Build.Go("InterstitialAdMob", interstitials, typeof(InterstitialAdMob));
         global::Build.Go("InterstitialNend", interstitials, typeof(InterstitialNend));
 
-        Go<VideoAdColony>("VideoAdColony");
+        // V4VC zones: [0] the continue (TitleScene Play(0)), [1] gems in the shop (ShopScene Play(1))
+        global::Build.Set(Go<VideoAdColony>("VideoAdColony").GetComponent<VideoAdColony>(), "AndroidV4VCZoneIDs",
+            new[] { "YOUR_ADCOLONY_ANDROID_V4VC_ZONE_ID", "YOUR_ADCOLONY_ANDROID_V4VC_SHOP_ZONE_ID" });
         Go<VideoUnityAds>("VideoUnityAds");
         Go<ElnebexAnalytics>("ElnebexAnalytics");
         Go<ElnebexGameCenter>("ElnebexGameCenter");
@@ -38,10 +41,11 @@ static class BootWorld
         return global::Build.Go(name, null, typeof(T));
     }
 
-    static void Banner<T>(GameObject parent, AdPosition position, BannerAdmobBase.Size size) where T : BannerAdmobBase
+    static GameObject Banner<T>(GameObject parent, AdPosition position, BannerAdmobBase.Size size) where T : BannerAdmobBase
     {
         var banner = global::Build.Go(typeof(T).Name, parent, typeof(T)).GetComponent<T>();
         global::Build.Set(banner, "BANNER_POS", position);
         global::Build.Set(banner, "SIZE", size);
+        return banner.gameObject;
     }
 }

@@ -201,6 +201,17 @@ public static class HostGame
                 .OrderBy(o => Mathf.Abs(o.transform.position.x - x)).FirstOrDefault();
             if (found != null) Print(path + " = " + PathOf(found.transform));
         }
+        else if (path.Contains('#'))
+        {
+            // NAME#N: the Nth (from 0) of the children so named, e.g. .../Content/shopitem(Clone)#4/scaler/image
+            int hash = path.IndexOf('#'), slash = path.LastIndexOf('/', hash), end = path.IndexOf('/', hash);
+            var parent = GameObject.Find(path.Substring(0, slash));
+            string name = path.Substring(slash + 1, hash - slash - 1);
+            int n = int.Parse(path.Substring(hash + 1, (end < 0 ? path.Length : end) - hash - 1));
+            var t = parent == null ? null : Enumerable.Range(0, parent.transform.childCount).Select(i => parent.transform.GetChild(i)).Where(c => c.name == name).ElementAtOrDefault(n);
+            if (t != null && end >= 0) t = t.Find(path.Substring(end + 1));
+            found = t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+        }
         else
         {
             found = GameObject.Find(path);

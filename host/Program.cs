@@ -12,7 +12,7 @@
 //   unload SCENE                      a scene unloaded
 //   quit
 // A PATH may be @TAG: the active object of that tag nearest the player (@Bar, @Flag, @Damage, @Rock);
-// in stay or exit, the object of that tag the first one is touching.
+// in stay or exit, the object of that tag the first one is touching. NAME#N in a path: the Nth child so named (from 0).
 using System;
 using System.IO;
 

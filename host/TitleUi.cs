@@ -77,7 +77,7 @@ static class TitleUi
         return "Common/icon_day/" + name;
     }
 
-    // The main menu bar (one per platform): the service buttons, the sound toggle and the user's gems.
+    // The main menu bar (one per platform): the service buttons and the sound toggle (the gems show in Game_UI/UserGemRoot).
     static GameObject MainMenu(string name, GameObject parent, TitleScene title)
     {
         var menu = Ui(name, parent);
@@ -96,7 +96,6 @@ static class TitleUi
         var toggle = sound.AddComponent<Toggle>();
         toggle.isOn = false;
         toggle.onValueChanged.AddListener(on => title.OnSoundToggle());
-        NumImg(Ui("UserGemRoot", menu), 5, GemDigits, true);
         return menu;
     }
 

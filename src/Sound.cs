@@ -22,6 +22,7 @@ public class Sound :SingletonMono<Sound>
 	void Start ()
     {
         player.Load("Sound");
+        player.SetMute(UserData.savedata.isMute);
 	}
 	
 	void Update ()

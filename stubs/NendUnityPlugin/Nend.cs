@@ -74,6 +74,8 @@ namespace NendUnityPlugin.AD
         const float LoadSeconds = 0.5f;
         const float RetrySeconds = 60.0f;
 
+        public bool automaticDisplay = true;    // the inspector setting: off, a loaded banner waits for Show()
+
         bool m_Requested;
         bool m_Loaded;
         bool m_Hidden;
@@ -90,6 +92,7 @@ namespace NendUnityPlugin.AD
             if (!m_Requested)
             {
                 m_Requested = true;
+                m_Hidden = !automaticDisplay;
                 Load(LoadSeconds);
             }
         }
