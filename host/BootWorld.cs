@@ -30,6 +30,7 @@ static class BootWorld
             new[] { "YOUR_ADCOLONY_ANDROID_V4VC_ZONE_ID", "YOUR_ADCOLONY_ANDROID_V4VC_SHOP_ZONE_ID" });
         Go<VideoUnityAds>("VideoUnityAds");
         Go<ElnebexAnalytics>("ElnebexAnalytics");
+        Go<ForceWindowed>("ForceWindowed");
         Go<ElnebexGameCenter>("ElnebexGameCenter");
         Go<ElnebexShare>("ElnebexShare");
         Go<PurchaseMgr>("PurchaseMgr");

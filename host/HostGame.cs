@@ -15,7 +15,7 @@ public static class HostGame
     public static readonly List<string> Log = new List<string>();
     public static bool Echo;    // also write each line to the console
 
-    public static void Start(string lang = "en", bool keepData = false)
+    public static void Start(string lang = "en", bool keepData = false, string scene = "Boot")
     {
         EngineDriver.Reset(keepData);
         ResetStatics();
@@ -35,9 +35,15 @@ public static class HostGame
         EngineDriver.RegisterScene("Title", TitleWorld.Build);
         EngineDriver.RegisterScene("Result", ResultUi.Build);
         EngineDriver.RegisterScene("Config", () => { });
+        EngineDriver.RegisterScene("AutoStageCapture", () =>
+        {
+            Build.Go("Main Camera", null, typeof(Camera)).tag = "MainCamera";
+            Build.Go("AutoStageCapture", null, typeof(AutoStageCapture));
+            Build.Go("UserGemPoint", null);             // what the flag parts look up (FlagJump.Start)
+        });
         UiPrefabs.Register();
         StagePrefabs.Register();
-        EngineDriver.LoadScene("Boot");
+        EngineDriver.LoadScene(scene);
     }
 
     // A new process starts without what the game kept in static fields: its caches and lists are emptied,

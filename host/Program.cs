@@ -1,4 +1,6 @@
-// The start: does Unity's part for the game. Usage: dotnet run --project host [-- [--lang ja|en] [COMMANDS_FILE]]
+// The start: does Unity's part for the game. Usage: dotnet run --project host [-- [--lang ja|en] [--scene NAME] [--data DIR] [COMMANDS_FILE]]
+// --scene starts that scene instead of "Boot" (e.g. AutoStageCapture, the stage capture tool).
+// --data keeps the game's saved data (persistentDataPath) in DIR, so the next start with it finds it (else a new temp folder).
 // Commands (stdin or the file, one a line; # starts a comment):
 //   wait SECONDS                      run the frames of that many seconds
 //   click PATH                        press a Button or flip a Toggle (GameObject.Find path); says so if refused
@@ -20,14 +22,17 @@ static class Program
 {
     static int Main(string[] args)
     {
-        string lang = "en", file = null;
+        string lang = "en", file = null, scene = "Boot", data = null;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--lang" && i + 1 < args.Length) lang = args[++i];
+            else if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
+            else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
             else file = args[i];
         }
         HostGame.Echo = true;
-        HostGame.Start(lang);
+        if (data != null) UnityEngine.EngineDriver.PersistentDataPath = Directory.CreateDirectory(data).FullName;
+        HostGame.Start(lang, data != null, scene);
         var input = file != null ? new StreamReader(file) : Console.In;
         string line;
         while ((line = input.ReadLine()) != null)

@@ -23,6 +23,7 @@ static class ResultUi
         Digits<ClcResultPoint>("Gem_num_Root", player, ResultDigits);
         var newDistance = Img("NewRecord_Distance", player, null, typeof(Animator), typeof(ResultStarEffectEvent));
         var newBlock = Img("NewRecord_Block", player, null, typeof(Animator), typeof(ResultStarEffectEvent));
+        foreach (var mark in new[] { newDistance, newBlock }) ClipEvent.Add(mark, "NewRecord", 0.3f, "OnStarSE");   // its star sound
 
         var buttons = Ui("buttons", buttonRoot);
         Btn("RetryButton", buttons, TitleUi.Icon("btn_retry"), result.OnRetry);

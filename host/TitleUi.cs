@@ -46,7 +46,7 @@ static class TitleUi
         Set(toggle, "m_Pause", Btn("Pause", pause, null, toggle.OnPause));
 
         var shop = Shop(root, canvas);
-        var continueMask = Img("ContinueMask", canvas, null);
+        var continueMask = Img("ContinueMask", canvas, null, typeof(Move));   // slid along while the continue waits for a tap
         var gameOverMask = Img("GameOverMask", canvas, null);
         var popup = ContinuePopup(canvas);
         var help = HelpPage(canvas);
