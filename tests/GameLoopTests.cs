@@ -3,48 +3,16 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class GameLoopTests
 {
     const string Menu = "/TitleScene/Canvas/UI/";
     const string GameUi = "/TitleScene/Canvas/Game_UI/";
 
-    static string Do(string command)
-    {
-        return HostGame.Do(command);
-    }
-
-    static GameObject Go(string path)
-    {
-        return GameObject.Find(path);
-    }
-
-    static string Shows(string path)
-    {
-        return HostGame.Shown(Go(path));
-    }
-
     static string TextOf(GameObject go)
     {
         return go.GetComponentInChildren<Text>(true).text;
-    }
-
-    static bool Logged(string part)
-    {
-        return HostGame.Log.Any(l => l.Contains(part));
-    }
-
-    static void NoException()
-    {
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
-    }
-
-    // Boot, then the title until its menu; the seed makes the stages and traps the same each run.
-    static void ToMenu()
-    {
-        HostGame.Start();
-        Random.InitState(1);
-        Do("wait 6");
     }
 
     static void Play(float seconds)

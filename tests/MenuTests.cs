@@ -3,29 +3,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class MenuTests
 {
     const string Menu = "/TitleScene/Canvas/UI/OffsetTargetRoot/AndroidMainMenu/";
     const string Pause = "/TitleScene/Canvas/Game_UI/PauseToggle/";
     const string High = "ResultScene/CanvasMain/ButtonRoot/buttons_HighScore/";
-
-    static string Do(string command)
-    {
-        return HostGame.Do(command);
-    }
-
-    static void ToMenu(bool keepData = false)
-    {
-        HostGame.Start("en", keepData);
-        Random.InitState(1);
-        Do("wait 6");
-    }
-
-    static void NoException()
-    {
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
-    }
 
     // The robot's running sound (a loop on one of the sound player's sources), null when none plays.
     static AudioSource RunningSound()

@@ -3,33 +3,16 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class ResultTests
 {
     const string Result = "ResultScene/CanvasMain/ButtonRoot/";
 
-    static GameObject Go(string path)
-    {
-        return GameObject.Find(path);
-    }
-
-    // Plays a run that passes one flag and dies (D key), until the result screen is up.
-    static void PlayToResult()
-    {
-        HostGame.Do("click /TitleScene/Canvas/UI/btnPlay");
-        HostGame.Do("wait 4");
-        HostGame.Do("trigger enter Player STAGE_Flag0/STAGE_BasePoint/Block_Flag/flag");
-        HostGame.Do("wait 1");
-        HostGame.Do("key D");
-        HostGame.Do("wait 4");
-    }
-
     [Fact]
     public void Job9_ResultCountsRecordsSavesAndRetryGoesBackToTheTitle()
     {
-        HostGame.Start();
-        Random.InitState(1);
-        HostGame.Do("wait 6");
+        ToMenu();
         var user = SingletonMono<UserData>.I();
         UserData.savedata.gem = 100;
         UserData.savedata.beginer_cnt = 5;              // no longer a beginner

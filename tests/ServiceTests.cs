@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Random = UnityEngine.Random;
 using Xunit;
+using static Game;
 
 public class ServiceTests : IDisposable
 {
@@ -24,30 +25,13 @@ public class ServiceTests : IDisposable
         Social.Clear();
     }
 
-    static string Do(string command)
-    {
-        return HostGame.Do(command);
-    }
-
-    static bool Logged(string part, int from = 0)
-    {
-        return HostGame.Log.Skip(from).Any(l => l.Contains(part));
-    }
-
-    static void Restart(string lang = "en")
-    {
-        HostGame.Start(lang, true);
-        Random.InitState(1);
-        Do("wait 6");
-    }
-
     // saved values, then a new start on them (to the menu)
     static void StartWith(Action<UserData.SaveData> set, string lang = "en")
     {
         HostGame.Start(lang);
         set(UserData.savedata);
         SingletonMono<UserData>.I().Save();
-        Restart(lang);
+        ToMenu(true, lang);
     }
 
     static void CloseHouseAd()
@@ -56,7 +40,8 @@ public class ServiceTests : IDisposable
         Do("wait 1");
     }
 
-    static void PlayToResult()
+    // a run that dies at once (D key, no record), until the result screen is up
+    static void DieToResult()
     {
         Do("click /TitleScene/Canvas/UI/btnPlay");
         Do("wait 4");
@@ -77,9 +62,9 @@ public class ServiceTests : IDisposable
         // the 20th play passes the next border: it unlocks at the next start, the others are not sent again
         CloseHouseAd();
         Do("offline");
-        PlayToResult();
+        DieToResult();
         Do("online");
-        Restart();
+        ToMenu(true);
         Assert.True(Logged("[Social] achievement achievement_play_20 100%"));
         Assert.True(Logged("Achievement [achievement_play_20] Restore"));
         Assert.False(Logged("achievement_play_1 "));
@@ -92,8 +77,7 @@ public class ServiceTests : IDisposable
         // sign-in failed: each button gives the login dialog; OK goes back to the menu
         Social.Clear();
         Social.signInWorks = false;
-        HostGame.Start();
-        Do("wait 6");
+        ToMenu();
         Assert.True(Logged("[Social] sign-in failed"));
         foreach (var button in new[] { "btnAchievement", "btnRanking" })
         {
@@ -111,8 +95,7 @@ public class ServiceTests : IDisposable
     [Fact]
     public void Job18_NoAdsIsRefusedByTheUnpaidStoreAndAnApprovedOneTakesTheAdsAway()
     {
-        HostGame.Start();
-        Do("wait 6");
+        ToMenu();
         var frame = GameObject.Find(Frame);
         Do("click " + Menu + "btnNoAds");
         Assert.Contains("[IAP] purchase journey.noads failed: PaymentDeclined", Do("wait 1"));
@@ -142,17 +125,16 @@ public class ServiceTests : IDisposable
         Assert.True(SaveDataMgr.Load<UserData.SaveData>().no_ads);
 
         // approved purchase: the frame goes, no banner is shown again, the next start destroys them
-        HostGame.Start();
-        Do("wait 6");
+        ToMenu();
         Do("click " + Menu + "btnNoAds");
         Assert.Contains("[IAP] purchase journey.noads paid", Do("wait 1"));
         Assert.Null(GameObject.Find(Frame));
         int from = HostGame.Log.Count;
-        PlayToResult();
+        DieToResult();
         Do("click ResultScene/CanvasMain/ButtonRoot/buttons/RetryButton");
         Do("wait 2");
         Assert.False(Logged("shown", from));
-        Restart();
+        ToMenu(true);
         Assert.True(Logged("[AdMob] banner destroyed"));
         Assert.False(Logged("[AdMob] banner shown"));
         Assert.Null(GameObject.Find(Frame));
@@ -167,7 +149,7 @@ public class ServiceTests : IDisposable
         Assert.True(Logged("[nend] banner shown (BannerNendBottom)"));
         Assert.False(Logged("[AdMob] banner"));
         Assert.False(Logged("BannerNendTop"));
-        PlayToResult();
+        DieToResult();
         Assert.Contains("[nend] interstitial shown", Do("click ResultScene/CanvasMain/ButtonRoot/buttons/RetryButton") + Do("wait 1"));
 
         // video ads through the dispatcher: AdColony, or Unity Ads while AdColony is busy
@@ -182,14 +164,14 @@ public class ServiceTests : IDisposable
         Assert.True(adColony.Value && unityAds.Value);
 
         // English, after a play: AdMob banners, none of nend; the house ad shows at setup, its picture opens the store
-        Restart();
+        ToMenu(true);
         Assert.True(Logged("[AdMob] banner loaded"));
         Assert.False(Logged("[nend]"));
         Assert.False(Logged("[AdMob] banner shown"));
         Assert.Contains("[OpenURL] https://play.google.com/store/apps/details?id=com.elnebex.houseapp", Do("click " + HouseAd + "/Content") + Do("wait 1"));
         Assert.Null(GameObject.Find(HouseAd));
         Assert.True(Logged("[AdMob] banner shown smart at Bottom"));
-        Restart();
+        ToMenu(true);
         Do("click " + HouseAd + "/btnClose");
         Assert.Contains("[AdMob] banner shown smart at Bottom", Do("wait 1"));
         Assert.Null(GameObject.Find(HouseAd));

@@ -4,21 +4,12 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class ShopTests
 {
     const string Shop = "/TitleScene/ShopScene/";
     const string Items = Shop + "ScrollView/Content/";
-
-    static string Do(string command)
-    {
-        return HostGame.Do(command);
-    }
-
-    static GameObject Go(string path)
-    {
-        return GameObject.Find(path);
-    }
 
     static void Browse(string button, int times)
     {
@@ -34,8 +25,7 @@ public class ShopTests
     // the title's menu after boot, with the given gems saved
     static void ToTitle(uint gems)
     {
-        HostGame.Start();
-        Do("wait 6");
+        ToMenu();
         UserData.savedata.gem = gems;
         SingletonMono<UserData>.I().Save();
     }

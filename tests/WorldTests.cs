@@ -5,54 +5,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class WorldTests
 {
     const string Ui = "/TitleScene/Canvas/UI/";
     const string Menu = Ui + "OffsetTargetRoot/AndroidMainMenu/";
-
-    static string Do(string command)
-    {
-        return HostGame.Do(command);
-    }
-
-    static GameObject Go(string path)
-    {
-        return GameObject.Find(path);
-    }
-
-    static string Shows(string path)
-    {
-        return HostGame.Shown(Go(path));
-    }
-
-    static void ToMenu(bool keepData = false)
-    {
-        HostGame.Start("en", keepData);
-        Random.InitState(1);
-        Do("wait 6");
-    }
-
-    static void NoException()
-    {
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
-    }
-
-    // A run that passes one flag and ends by the D key, until the result screen is up.
-    static void PlayToResult()
-    {
-        Do("click " + Ui + "btnPlay");
-        Do("wait 1");
-        Do("collide enter Player @Bar");
-        Do("wait 0.2");
-        Do("tap");
-        Do("collide exit Player @Bar");
-        Do("wait 3");
-        Do("trigger enter Player STAGE_Flag0/STAGE_BasePoint/Block_Flag/flag");
-        Do("wait 1");
-        Do("key D");
-        Do("wait 4");
-    }
 
     [Fact]
     public void Job20_WhatAGameSavedIsThereAfterTheNextStart()
