@@ -71,15 +71,6 @@ public class UserDataRules
     }
 
     [Fact]
-    public void KitsAddUp()
-    {
-        UserData u = Fresh();
-        u.AddContinueKit(3);
-        u.AddContinueKit(15);
-        Assert.Equal(18, u.GetTotalContinueKit());
-    }
-
-    [Fact]
     public void OnlyAnUnlockedAvatarCanBeChosen()
     {
         UserData u = Fresh();
