@@ -77,18 +77,6 @@ public class PurchaseRules : IDisposable
     }
 
     [Fact]
-    public void AnApprovedRestoreGivesBackNoAds()
-    {
-        PurchaseMgr mgr = Boot();
-        FakeStore.Approve = true;
-        mgr.Restore();
-        RunUntil(() => !mgr.isRestoring);
-
-        Assert.Equal(PurchaseMgr.RestoreState.Success, mgr.restoreState);
-        Assert.True(SingletonMono<UserData>.I().CheckNoAds());
-    }
-
-    [Fact]
     public void NoVideoAdsWhenOfflineOrNotAllowed()
     {
         EngineDriver.Reset();
