@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class CaptureTests
 {
@@ -18,6 +19,6 @@ public class CaptureTests
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Patterns", name + ".png")), name);
         }
         Assert.Null(GameObject.Find("STAGE_START(Clone)"));
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+        NoException();
     }
 }

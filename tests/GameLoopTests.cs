@@ -95,7 +95,7 @@ public class GameLoopTests
 
         // the title stage has gone by; the first flag stage came in its place; level 0 lays 16 blocks a stage
         Assert.Null(Go("STAGE_START/STAGE_BasePoint"));
-        Assert.Equal("1", HostGame.Shown(Go("STAGE_Flag0/STAGE_BasePoint/Block_Flag/flag/number")));
+        Assert.Equal("1", Shows("STAGE_Flag0/STAGE_BasePoint/Block_Flag/flag/number"));
         foreach (var name in StagePrefabs.NormalStages.Where(n => Go(n) != null)) Assert.Equal(16, ActiveBlocks(Go(name)));
 
         // at difficulty 3 (level 2) the stages generated from then on lay 20 blocks, some of them red
@@ -174,7 +174,7 @@ public class GameLoopTests
         Assert.Equal("1", Shows(GameUi + "UserGemRoot/UserGemPoint"));
         Assert.True(Logged("[Sound] Play soundeffectlab__strike1"));
         Do("wait 5");
-        Assert.Equal("2", HostGame.Shown(Go("STAGE_Flag1/STAGE_BasePoint/Block_Flag/flag/number")));
+        Assert.Equal("2", Shows("STAGE_Flag1/STAGE_BasePoint/Block_Flag/flag/number"));
         NoException();
     }
 

@@ -22,9 +22,9 @@ public class ResultTests
         PlayToResult();
         uint distance = user.migration_length;
         Assert.True(distance > 0);
-        Assert.Equal(distance.ToString(), HostGame.Shown(Go(Result + "PlayerUI/Distance_Score_Root")));
-        Assert.Equal(user.step_box.ToString(), HostGame.Shown(Go(Result + "PlayerUI/Box_Score_Root")));
-        Assert.Equal("1", HostGame.Shown(Go(Result + "PlayerUI/Gem_num_Root")));
+        Assert.Equal(distance.ToString(), Shows(Result + "PlayerUI/Distance_Score_Root"));
+        Assert.Equal(user.step_box.ToString(), Shows(Result + "PlayerUI/Box_Score_Root"));
+        Assert.Equal("1", Shows(Result + "PlayerUI/Gem_num_Root"));
         Assert.NotNull(Go(Result + "PlayerUI/NewRecord_Distance"));
         Assert.NotNull(Go(Result + "buttons_HighScore/FavoriteButton"));
         Assert.Null(Go(Result + "buttons"));
@@ -60,6 +60,6 @@ public class ResultTests
         Assert.Contains(HostGame.Log.Skip(from), l => l.Contains("interstitial shown"));
         Assert.Equal(0, SaveDataMgr.Load<UserData.SaveData>().intersticial_ads_score);
         Assert.NotNull(Go("/TitleScene/Canvas/UI/btnPlay"));
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+        NoException();
     }
 }

@@ -89,7 +89,7 @@ public class ServiceTests : IDisposable
             Assert.DoesNotContain("UI:", Do("wait 1"));
         }
         Assert.DoesNotContain("refused", Do("click " + Menu + "btnHelp"));
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+        NoException();
     }
 
     [Fact]
@@ -138,7 +138,7 @@ public class ServiceTests : IDisposable
         Assert.True(Logged("[AdMob] banner destroyed"));
         Assert.False(Logged("[AdMob] banner shown"));
         Assert.Null(GameObject.Find(Frame));
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+        NoException();
     }
 
     [Fact]
@@ -176,6 +176,6 @@ public class ServiceTests : IDisposable
         Assert.Contains("[AdMob] banner shown smart at Bottom", Do("wait 1"));
         Assert.Null(GameObject.Find(HouseAd));
         Assert.False(Logged("[OpenURL]"));
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+        NoException();
     }
 }

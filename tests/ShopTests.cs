@@ -50,7 +50,7 @@ public class ShopTests
         Assert.Contains("purchase journey.continuekit3 failed", Do("wait 1"));
         Assert.Equal(1, Saved().continue_kit);
         Do("wait 0.5");
-        Assert.Equal("1", HostGame.Shown(Go("/TitleScene/Canvas/ShopUI/KitCnt")));
+        Assert.Equal("1", Shows("/TitleScene/Canvas/ShopUI/KitCnt"));
 
         // avatar 1 for 300 gems; avatar 2 (500) with too few gems is refused
         Browse("btnRight", 4);
@@ -77,7 +77,7 @@ public class ShopTests
         Do("wait 6");
         Assert.Contains(HostGame.Log, l => l.Contains("video shown (YOUR_ADCOLONY_ANDROID_V4VC_SHOP_ZONE_ID, V4VC)"));
         Assert.Equal(250u, Saved().gem);
-        Assert.Equal("250", HostGame.Shown(Go("/TitleScene/Canvas/Game_UI/UserGemRoot/UserGemPoint")));
+        Assert.Equal("250", Shows("/TitleScene/Canvas/Game_UI/UserGemRoot/UserGemPoint"));
 
         // back: the camera slides home and the player wears the chosen avatar
         Do("click /TitleScene/Canvas/ShopUI/btnBack");
@@ -111,10 +111,10 @@ public class ShopTests
         Assert.Null(Go("/TitleScene/PresentBox"));
         uint gems = Saved().gem;
         Assert.InRange(gems, 90u, 129u);
-        Assert.Equal(gems.ToString(), HostGame.Shown(Go("/TitleScene/Canvas/Game_UI/UserGemRoot/UserGemPoint")));
+        Assert.Equal(gems.ToString(), Shows("/TitleScene/Canvas/Game_UI/UserGemRoot/UserGemPoint"));
         Assert.False(SingletonMono<UserData>.I().isAvailablePresentBox);
         Assert.StartsWith("0", Go("/TitleScene/Canvas/UI/PresentBoxTimer/Timer").GetComponent<UnityEngine.UI.Text>().text);
         Assert.NotNull(Go("/TitleScene/Canvas/UI/btnPlay"));
-        Assert.DoesNotContain(HostGame.Log, l => l.Contains("Exception"));
+        NoException();
     }
 }
