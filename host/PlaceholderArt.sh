@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Writes the blank placeholder art and sounds the game-world scripts look up under src/Assets/Resources:
+# Writes the blank placeholder art and sounds the scripts look up under src/Assets/Resources:
 # 1x1 transparent PNGs, 0.05 s silent WAVs (8 kHz, 8-bit mono), plain materials.
 set -euo pipefail
 mkdir -p "$(dirname "$0")/../src/Assets/Resources" && cd "$(dirname "$0")/../src/Assets/Resources"
@@ -18,3 +18,12 @@ wav OverRecordLine decide__DM-CGS-28 kira kurage_button72 kurage_metal03_enemy_s
     rock__umbrella_def3 sml_rock_rustle_01 soundeffect-lab_clearing1 soundeffect-lab_question1 soundeffect-lab_roll-finish1 \
     soundeffect-lab_tympani-roll1 soundeffectlab__strike1 soundeffectlab_decision9 soundeffectlab_drum-fall1 \
     soundeffectlab_iron-stick1 soundeffectlab_bicycle-run1 soundeffectlab_car-idling1 soundarbour_landing1
+for d in 0 1 2 3 4 5 6 7 8 9; do png Number/point/point_$d Number/gem/gem_$d Number/result/result_$d; done
+for z in morn day evening night; do
+    for n in btn_play btn_shop btn_achievement btn_appplus btn_sound btn_sound_bg btn_sound_check btn_noads btn_share \
+        btn_ranking btn_favorite btn_help btn_restore btn_retry result_line result_window; do png Common/icon_$z/$n; done
+done
+png Common/continue3/shop_kit1 Common/continue3/shop_kit3 Common/continue3/shop_kit15 Common/continue3/shop_lockFB Common/continue3/shop_lock_error
+for i in 00 01 02 03 04 05 06 07 08 09 10; do png Stage/Player/Journey_ROBO01/Journey_ROBO_$i; done
+png ADS/metro_app
+mat Stage/Player/CharaMask
