@@ -10,7 +10,6 @@ namespace UnityEngine
         internal static readonly List<Camera> s_Enabled = new List<Camera>();
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public static Camera main
@@ -62,7 +61,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
         public override Bounds bounds
         {
             get
@@ -85,17 +83,11 @@ namespace UnityEngine
     public sealed class LineRenderer : Renderer
     {
         [SerializeField] List<Vector3> m_Positions = new List<Vector3> { Vector3.zero, new Vector3(0, 0, 1) };
-        public int positionCount
-        {
-            get { return m_Positions.Count; }
-            set { while (m_Positions.Count < value) m_Positions.Add(Vector3.zero); if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value); }
-        }
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= m_Positions.Count) Debug.LogError("LineRenderer.SetPosition index out of bounds!");
             else m_Positions[index] = position;
         }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
     }
 
     public enum ForceMode2D { Force, Impulse }
@@ -118,7 +110,6 @@ namespace UnityEngine
             get { return (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
             set { constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         }
-        public bool simulated { get; set; } = true;
         public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
         public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
         public void AddForce(Vector2 force, ForceMode2D mode)
@@ -179,32 +170,11 @@ namespace UnityEngine
         internal override bool Inside(Vector2 local) { return local.sqrMagnitude <= radius * radius; }
     }
 
-    public struct ContactPoint2D
-    {
-        internal ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider, Collider2D otherCollider)
-        {
-            this.point = point; this.normal = normal; this.collider = collider; this.otherCollider = otherCollider;
-        }
-        public Vector2 point { get; }
-        public Vector2 normal { get; }
-        public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
-    }
-
     public class Collision2D
     {
-        internal Collision2D(GameObject go, Collider2D col, Collider2D mine, Rigidbody2D rb, Rigidbody2D own, ContactPoint2D[] contacts, Vector2 relativeVelocity)
-        {
-            gameObject = go; collider = col; otherCollider = mine; rigidbody = rb; otherRigidbody = own; this.contacts = contacts; this.relativeVelocity = relativeVelocity;
-        }
+        internal Collision2D(GameObject go) { gameObject = go; }
         public GameObject gameObject { get; }
         public Transform transform { get { return gameObject.transform; } }
-        public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
-        public Rigidbody2D rigidbody { get; }
-        public Rigidbody2D otherRigidbody { get; }
-        public ContactPoint2D[] contacts { get; }
-        public Vector2 relativeVelocity { get; }
     }
 
     public class Joint2D : Behaviour { }
@@ -281,7 +251,6 @@ namespace UnityEngine
         internal const float StateLength = 1f;
         [NonSerialized] string m_State = "";
         [NonSerialized] float m_Time;
-        [NonSerialized] readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
         public float speed { get; set; } = 1f;
 
         internal static string Strip(string name)
@@ -299,10 +268,6 @@ namespace UnityEngine
             m_State = s;
         }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_Name = m_State, m_Time = m_Time, m_Length = StateLength }; }
-        public void SetTrigger(string name) { m_Params[name] = true; }
-        public void SetBool(string name, bool value) { m_Params[name] = value; }
-        public void SetInteger(string name, int value) { m_Params[name] = value; }
-        public void SetFloat(string name, float value) { m_Params[name] = value; }
         void ITick.Tick(float dt) { m_Time += dt * speed; }
     }
 
@@ -310,21 +275,7 @@ namespace UnityEngine
     {
         [NonSerialized] float m_Elapsed;
         [NonSerialized] bool m_Playing, m_Paused;
-        [SerializeField] float m_Duration = 1f;
-        [SerializeField] bool m_Loop;
-        [SerializeField] bool m_PlayOnAwake = true;
-
-        public struct MainModule
-        {
-            readonly ParticleSystem m_PS;
-            internal MainModule(ParticleSystem ps) { m_PS = ps; }
-            public float duration { get { return m_PS.m_Duration; } set { m_PS.m_Duration = value; } }
-            public bool loop { get { return m_PS.m_Loop; } set { m_PS.m_Loop = value; } }
-            public bool playOnAwake { get { return m_PS.m_PlayOnAwake; } set { m_PS.m_PlayOnAwake = value; } }
-        }
-
-        public MainModule main { get { return new MainModule(this); } }
-        public float duration { get { return m_Duration; } }
+        const float Duration = 1f;    // plays once on awake for this long
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
         public bool isPaused { get { return m_Paused; } }
         public bool isStopped { get { return !m_Playing && !m_Paused; } }
@@ -339,13 +290,13 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (var ps in Family(withChildren)) if (ps.m_Playing) ps.m_Paused = true; }
         ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 
-        internal override void EngineEnable() { if (m_PlayOnAwake) Play(false); }
+        internal override void EngineEnable() { Play(false); }
         internal override void EngineDisable() { m_Playing = m_Paused = false; }
         void ITick.Tick(float dt)
         {
             if (!m_Playing || m_Paused) return;
             m_Elapsed += dt;
-            if (!m_Loop && m_Elapsed >= m_Duration) m_Playing = false;
+            if (m_Elapsed >= Duration) m_Playing = false;
         }
     }
 

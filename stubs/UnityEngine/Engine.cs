@@ -237,7 +237,7 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb)
             {
-                StopCoroutines(mb, k => true);
+                StopCoroutines(mb);
                 if (mb.m_OnEnabled) { mb.m_OnEnabled = false; Send(mb, "OnDisable"); }
             }
             else if (c.m_EngineOn) { c.m_EngineOn = false; c.EngineDisable(); }
@@ -372,7 +372,7 @@ namespace UnityEngine
             if (go.m_Destroyed) return;
             foreach (var c in go.m_Components.ToArray())
             {
-                if (c is MonoBehaviour mb) { StopCoroutines(mb, k => true); if (mb.m_Awoken && !mb.m_Destroyed) Send(mb, "OnDestroy"); }
+                if (c is MonoBehaviour mb) { StopCoroutines(mb); if (mb.m_Awoken && !mb.m_Destroyed) Send(mb, "OnDestroy"); }
             }
             go.m_Destroyed = true;
             foreach (var c in go.m_Components) c.m_Destroyed = true;
@@ -642,9 +642,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour mb, Predicate<Coroutine> which)
+        static void StopCoroutines(MonoBehaviour mb)
         {
-            foreach (var c in s_Coroutines) if (c.m_Owner == (object)mb && !c.m_Done && which(c)) c.m_Done = true;
+            foreach (var c in s_Coroutines) if (c.m_Owner == (object)mb && !c.m_Done) c.m_Done = true;
         }
 
         // ---- scenes ----

@@ -99,8 +99,8 @@ namespace UnityEngine
         public static void Collide(string phase, GameObject a, GameObject b)
         {
             string m = "OnCollision" + Phase(phase) + "2D";
-            SendTo(a, m, MakeCollision(a, b));
-            SendTo(b, m, MakeCollision(b, a));
+            SendTo(a, m, new Collision2D(b));
+            SendTo(b, m, new Collision2D(a));
             Engine.EndOfFrame();
         }
 
@@ -127,17 +127,6 @@ namespace UnityEngine
         {
             if (go == null || !go.activeInHierarchy) return;
             foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb) Engine.Send(mb, method, arg);
-        }
-
-        static Collision2D MakeCollision(GameObject self, GameObject other)
-        {
-            var own = self.GetComponent<Rigidbody2D>();
-            var rb = other.GetComponent<Rigidbody2D>();
-            var col = other.GetComponent<Collider2D>();
-            var mine = self.GetComponent<Collider2D>();
-            Vector2 a = self.transform.position, b = other.transform.position;
-            var point = new ContactPoint2D((a + b) * 0.5f, (a - b).normalized, col, mine);
-            return new Collision2D(other, col, mine, rb, own, new[] { point }, (rb != null ? rb.velocity : Vector2.zero) - (own != null ? own.velocity : Vector2.zero));
         }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static Scene GetActiveScene() { return new Scene(Engine.s_ActiveScene); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.s_Scenes.Find(s => s.m_Name == name)); }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.s_PendingLoads.Add(new KeyValuePair<string, LoadSceneMode>(sceneName, mode)); }
@@ -33,12 +32,5 @@ namespace UnityEngine.SceneManagement
             return op;
         }
         public static bool UnloadScene(string sceneName) { return Engine.UnloadScene(sceneName); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            if (!GetSceneByName(sceneName).IsValid()) return null;
-            var op = new AsyncOperation { m_Steps = 3, m_Action = () => Engine.UnloadScene(sceneName) };
-            Engine.s_Ops.Add(op);
-            return op;
-        }
     }
 }

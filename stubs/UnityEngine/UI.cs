@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> m_Runtime = new List<Delegate>();
 
         protected void Add(Delegate d) { if (d != null) (Engine.s_Defer > 0 || Engine.s_Asset > 0 ? m_Persistent : m_Runtime).Add(d); }
-        protected void Remove(Delegate d) { m_Runtime.Remove(d); }
         protected Delegate[] Calls() { var l = new List<Delegate>(m_Persistent); l.AddRange(m_Runtime); return l.ToArray(); }
         public void RemoveAllListeners() { m_Runtime.Clear(); }
 
@@ -31,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction d in Calls()) d(); }
     }
 
@@ -39,7 +37,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in Calls()) d(arg0); }
     }
 }
@@ -60,13 +57,11 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
     }
 
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Selectable : Behaviour
