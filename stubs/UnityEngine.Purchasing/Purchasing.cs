@@ -2,7 +2,6 @@
 // products configured (once online); every purchase fails as unpaid and a restore finds nothing, unless a test sets
 // FakeStore.Approve. Answers come a frame later, like a real store.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using StubSupport;
 
@@ -62,7 +61,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
@@ -89,45 +87,6 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    public static class GooglePlay
-    {
-        public const string Name = "GooglePlay";
-    }
-
-    public static class AppleAppStore
-    {
-        public const string Name = "AppleAppStore";
-    }
-
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
-    {
-        readonly Dictionary<string, string> m_Ids = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores)
-        {
-            foreach (string store in stores)
-            {
-                m_Ids[store] = id;
-            }
-        }
-
-        internal string For(string store)
-        {
-            string id;
-            return m_Ids.TryGetValue(store, out id) ? id : null;
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
-        {
-            return m_Ids.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-    }
-
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
@@ -143,45 +102,33 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            return AddProduct(id, type, null);
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
-        {
-            string storeId = storeIDs != null ? storeIDs.For(GooglePlay.Name) : null;
-            m_Products.Add(new ProductDefinition(id, storeId ?? id, type));
+            m_Products.Add(new ProductDefinition(id, type));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        public ProductDefinition(string id, ProductType type)
         {
             this.id = id;
-            this.storeSpecificId = storeSpecificId;
             this.type = type;
         }
 
         public string id { get; private set; }
-        public string storeSpecificId { get; private set; }
         public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string currencyCode, decimal localizedPrice)
         {
             localizedPriceString = priceString;
-            localizedTitle = title;
-            localizedDescription = description;
             isoCurrencyCode = currencyCode;
             this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; private set; }
-        public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
         public string isoCurrencyCode { get; private set; }
         public decimal localizedPrice { get; private set; }
     }
@@ -198,13 +145,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
     }
 
     public class ProductCollection
@@ -253,13 +194,12 @@ namespace UnityEngine.Purchasing
 
         readonly IStoreListener m_Listener;
         readonly ProductCollection m_Products;
-        readonly List<Product> m_Pending = new List<Product>();
 
         internal Store(IStoreListener listener, List<ProductDefinition> definitions)
         {
             m_Listener = listener;
             m_Products = new ProductCollection(definitions.ConvertAll(d =>
-                new Product(d, new ProductMetadata("¥" + Price, d.id, d.id, "JPY", Price))).ToArray());
+                new Product(d, new ProductMetadata("¥" + Price, "JPY", Price))).ToArray());
         }
 
         public ProductCollection products
@@ -296,7 +236,6 @@ namespace UnityEngine.Purchasing
         {
             string id = product != null ? product.definition.id : "(none)";
             SdkRunner.Print("[IAP] purchase " + id + " requested");
-            bool pending = m_Pending.Count > 0;
             SdkRunner.After(0, () =>
             {
                 if (ListenerGone)
@@ -306,10 +245,6 @@ namespace UnityEngine.Purchasing
                 if (product == null || m_Products.WithID(product.definition.id) != product)
                 {
                     Fail(product, PurchaseFailureReason.ProductUnavailable);
-                }
-                else if (pending)
-                {
-                    Fail(product, PurchaseFailureReason.ExistingPurchasePending);
                 }
                 else if (!SdkRunner.Online)
                 {
@@ -325,14 +260,6 @@ namespace UnityEngine.Purchasing
                     Deliver(product);
                 }
             });
-        }
-
-        public void ConfirmPendingPurchase(Product product)
-        {
-            if (m_Pending.Remove(product))
-            {
-                SdkRunner.Print("[IAP] purchase " + product.definition.id + " confirmed");
-            }
         }
 
         public T GetExtension<T>() where T : IStoreExtension
@@ -380,13 +307,9 @@ namespace UnityEngine.Purchasing
 
         void Deliver(Product product)
         {
-            product.transactionID = "GPA." + (++s_Transactions).ToString("D4");
-            product.receipt = "{\"Store\":\"" + GooglePlay.Name + "\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.storeSpecificId + "\"}";
-            m_Pending.Add(product);
-            if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
-            {
-                m_Pending.Remove(product);
-            }
+            string transactionID = "GPA." + (++s_Transactions).ToString("D4");
+            product.receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"" + transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+            m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }
 }
