@@ -12,6 +12,8 @@ public class UserDataRules
     {
         EngineDriver.Reset();
         UserData.savedata = new UserData.SaveData();
+        new GameObject("AchievementCtrl").AddComponent<AchievementCtrl>();      // the counts report to it, as in "Boot"
+        new GameObject("ElnebexGameCenter").AddComponent<ElnebexGameCenter>();
         return new GameObject("UserData").AddComponent<UserData>();
     }
 

@@ -178,6 +178,7 @@ public class UserData : SingletonMono<UserData>
         {
             savedata.intersticial_ads_score++;
         }
+        SingletonMono<AchievementCtrl>.I().UpdateAchievement(AchievementCtrl.Type.PlayCount);
     }
 
     public bool isBeginner()
@@ -190,6 +191,7 @@ public class UserData : SingletonMono<UserData>
     {
         savedata.gem += num;
         savedata.gem_total += num;
+        SingletonMono<AchievementCtrl>.I().UpdateAchievement(AchievementCtrl.Type.Gem);
     }
 
     public void ConsumeUserGem(uint num)
@@ -224,6 +226,7 @@ public class UserData : SingletonMono<UserData>
         {
             savedata.avatar_unlocked[id] = true;
         }
+        SingletonMono<AchievementCtrl>.I().UpdateAchievement(AchievementCtrl.Type.Avatar);
     }
 
     public void SetAvatar(int id)
