@@ -53,31 +53,41 @@ public class ServiceTests : IDisposable
     [Fact]
     public void Job16_AchievementsUnlockByTheirCountsAndShowWhenSignedInElseTheLoginDialog()
     {
+        // a first play with a flag and a gem: play_1 and gem_1 unlock at its result and show in the same start
+        ToMenu();
+        PlayToResult();
+        Do("click ResultScene/CanvasMain/ButtonRoot/buttons/RetryButton");
+        Do("wait 6");
+        Do("click " + Menu + "btnAchievement");
+        string shown = Do("wait 1");
+        Assert.Contains("achievement_play_1 100%", shown);
+        Assert.Contains("achievement_gem_1 100%", shown);
+
+        // saved counts past their borders are restored at the title's setup (to a service that has none)
+        Social.Clear();
         StartWith(d => { d.play_count = 19; d.gem_total = 300; d.avatar_unlocked[1] = true; });
         foreach (var id in new[] { "play_1", "gem_1", "gem_300", "avatar_1" })
-            Assert.True(Logged("[Social] achievement achievement_" + id + " 100%"), id);
+            Assert.True(Logged("Achievement [achievement_" + id + "] Restore"), id);
         Assert.False(Logged("achievement_play_20"));
         Assert.False(Logged("achievement_gem_1000"));
 
-        // the 20th play passes the next border: it unlocks at the next start, the others are not sent again
+        // the 20th play passes the next border at its result; the ones passed before are not sent again
         CloseHouseAd();
         Do("offline");
+        int from = HostGame.Log.Count;
         DieToResult();
+        Assert.True(Logged("[Social] achievement achievement_play_20 100%", from));
+        Assert.False(Logged("achievement_play_1 ", from));
         Do("online");
-        ToMenu(true);
-        Assert.True(Logged("[Social] achievement achievement_play_20 100%"));
-        Assert.True(Logged("Achievement [achievement_play_20] Restore"));
-        Assert.False(Logged("achievement_play_1 "));
-        CloseHouseAd();
-        Do("click " + Menu + "btnAchievement");
-        Assert.Contains("achievement_play_20 100%", Do("wait 1"));
+        Do("click ResultScene/CanvasMain/ButtonRoot/buttons/RetryButton");
+        Do("wait 6");
         Do("click " + Menu + "btnRanking");
         Assert.Contains("[Social] leaderboards UI: leaderboard_journey", Do("wait 1"));
 
-        // sign-in failed: each button gives the login dialog; OK goes back to the menu
-        Social.Clear();
-        Social.signInWorks = false;
-        ToMenu();
+        // offline from the start the sign-in fails: each button gives the login dialog; OK goes back to the menu
+        HostGame.Start();
+        Do("offline");
+        Do("wait 8");
         Assert.True(Logged("[Social] sign-in failed"));
         foreach (var button in new[] { "btnAchievement", "btnRanking" })
         {

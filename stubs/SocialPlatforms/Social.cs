@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.Social and UnityEngine.SocialPlatforms (on the device: the platform's game service,
-// Google Play Games). The sign-in is local and succeeds unless a test sets Social.signInWorks to false;
+// Google Play Games). The sign-in is local: it succeeds when the device is online and fails offline (as the
+// service can't sign in without the network; `offline` before the title's setup gives the login dialog);
 // achievements and scores are kept in memory; the Show*UI calls print what the service would show.
 using System;
 using System.Collections.Generic;
@@ -39,7 +40,7 @@ namespace UnityEngine
 
             public void Authenticate(Action<bool> callback)
             {
-                signedIn = signInWorks;
+                signedIn = SdkRunner.Online;
                 SdkRunner.Print("[Social] sign-in " + (signedIn ? "succeeded" : "failed"));
                 if (callback != null)
                 {
@@ -59,17 +60,13 @@ namespace UnityEngine
             }
         }
 
-        // Not Unity's: a test sets it to false to make the sign-in fail.
-        public static bool signInWorks = true;
-
         static LocalUser s_User = new LocalUser();
         static readonly Dictionary<string, double> s_Achievements = new Dictionary<string, double>();
         static readonly Dictionary<string, long> s_Scores = new Dictionary<string, long>();
 
-        // Not Unity's: forgets the sign-in, achievements and scores (an empty service, sign-in working).
+        // Not Unity's: forgets the sign-in, achievements and scores (an empty service).
         public static void Clear()
         {
-            signInWorks = true;
             s_User = new LocalUser();
             s_Achievements.Clear();
             s_Scores.Clear();
