@@ -148,7 +148,7 @@ public static class HostGame
 
     // Contacts stand in for the physics step: each is sent during the next frame, after FixedUpdate and before
     // Update, as Unity's physics does; from enter (or stay) until exit the pair stays touching (stay every frame)
-    // while both are active with their colliders on.
+    // while both are active with their colliders on; a collision ends (exit) once either collider is a trigger.
     class Contact
     {
         public bool trigger;
@@ -173,6 +173,12 @@ public static class HostGame
         return col == null || col.enabled;
     }
 
+    static bool IsTrigger(GameObject go)
+    {
+        var col = go.GetComponent<Collider2D>();
+        return col != null && col.isTrigger;
+    }
+
     static void Send(Contact c, string phase)
     {
         if (c.trigger) EngineDriver.Trigger(phase, c.a, c.b);
@@ -182,6 +188,11 @@ public static class HostGame
     static void StepContacts()
     {
         s_Touching.RemoveAll(c => !On(c.a) || !On(c.b));
+        foreach (var c in s_Touching.Where(c => !c.trigger && (IsTrigger(c.a) || IsTrigger(c.b))).ToArray())
+        {
+            s_Touching.Remove(c);
+            Send(c, "exit");
+        }
         var fresh = new List<Contact>();
         foreach (var c in s_Pending.ToArray())
         {

@@ -118,12 +118,11 @@ public class GameLoopTests
         Do("wait 0.1");
         Assert.True(body.velocity.y <= 0);
         Do("collide enter Player @Bar");
-        Do("wait 0.1");
+        Do("wait 0.2");
         Assert.True(Logged("[Sound] Play soundarbour_landing1"));
         Do("tap");
-        Do("collide exit Player @Bar");
-        Do("wait 0.05");
-        Assert.True(body.velocity.y > 1);
+        Do("wait 0.5");
+        Assert.True(body.velocity.y > 1);   // the held contact ends as the player rises: no landing cancels the jump
         Assert.True(player.GetComponent<BoxCollider2D>().isTrigger);   // rising through the blocks
         NoException();
     }
