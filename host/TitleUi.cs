@@ -172,6 +172,8 @@ static class TitleUi
         Set(box, "m_999", NumImg(n999, 3, GemDigits, false));
         n99.SetActive(false);
         n999.SetActive(false);
+        smokeL.SetActive(false);
+        smokeR.SetActive(false);
         return go;
     }
 }

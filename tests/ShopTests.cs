@@ -100,10 +100,12 @@ public class ShopTests
         var box = Go("/TitleScene/PresentBox");
         Assert.NotNull(box);
         Assert.Null(Go("/TitleScene/Canvas/UI/btnPlay"));
+        Assert.Null(Go("/TitleScene/PresentBox/smokeL"));     // no smoke before it lands
 
         Do("collide enter /TitleScene/PresentBox FIRST_STAGE");
         Assert.Contains("soundeffect-lab_question1", Do("wait 3"));
         Assert.NotNull(Go("/TitleScene/PresentBox/Cursor"));
+        Assert.NotNull(Go("/TitleScene/PresentBox/smokeL"));
         var at = Camera.main.WorldToScreenPoint(box.transform.position);
         Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y));
         Do("wait 6");
