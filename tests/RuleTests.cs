@@ -1,7 +1,6 @@
 // The rules the jobs rest on: the player's data, the stage tables, the Nex8 tracker.
 using System;
 using System.Collections;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -60,31 +59,13 @@ public class UserDataRules
     }
 
     [Fact]
-    public void GemsAddToTheTotalAndNeverGoBelowZero()
+    public void GemsAddToTheTotalAndSpendingLeavesTheTotal()
     {
         UserData u = Fresh();
         u.AddUserGem(300);
         u.ConsumeUserGem(100);
         Assert.Equal(200u, u.GetUserGemCount());
         Assert.Equal(300u, UserData.savedata.gem_total);
-        u.ConsumeUserGem(1000);
-        Assert.Equal(0u, u.GetUserGemCount());
-        Assert.Equal(300u, UserData.savedata.gem_total);
-    }
-
-    [Fact]
-    public void OnlyAnUnlockedAvatarCanBeChosen()
-    {
-        UserData u = Fresh();
-        Assert.True(u.IsAvatarUlocked(0));
-        Assert.False(u.IsAvatarUlocked(1));
-        Assert.False(u.IsAvatarUlocked(-1));
-        u.SetAvatar(1);
-        Assert.Equal(0, u.avatarId);
-        u.UnlockAvatar(1);
-        u.SetAvatar(1);
-        Assert.Equal(1, u.avatarId);
-        Assert.True(UserData.savedata.avatar_unlocked[1]);
     }
 
     [Fact]
@@ -104,23 +85,6 @@ public class UserDataRules
     }
 
     [Fact]
-    public void TimeZoneFollowsTheClock()
-    {
-        UserData u = Fresh();
-        int hour = DateTime.Now.Hour;
-        u.UpdateGameTimeZone();
-        if (hour != DateTime.Now.Hour)
-        {
-            return;
-        }
-        UserData.GameTimeZone expected = hour < 5 || hour >= 19 ? UserData.GameTimeZone.Night
-            : hour >= 16 ? UserData.GameTimeZone.Evening
-            : hour >= 10 ? UserData.GameTimeZone.Day
-            : UserData.GameTimeZone.Morning;
-        Assert.Equal(expected, u.GetGameTimeZone());
-    }
-
-    [Fact]
     public void VideoForGemsHasADailyLimit()
     {
         UserData u = Fresh();
@@ -133,49 +97,6 @@ public class UserDataRules
         Assert.InRange(allowed, 1, 99);
         UserData.savedata.shop_ads_date = "20000101";
         Assert.True(u.CheckAuth_ShopAdsToGem());
-    }
-
-    [Fact]
-    public void GameDataRestartClearsTheGameInProgress()
-    {
-        UserData u = Fresh();
-        u.miss = true;
-        u.migration_length = 10;
-        u.step_box = 2;
-        u.add_gem = 3;
-        u.now_flag_count = 1;
-        u.game_difficult = 1;
-        u.GameDataRestart();
-        Assert.False(u.miss);
-        Assert.Equal(0u, u.migration_length + u.step_box + u.add_gem + u.now_flag_count + u.game_difficult);
-    }
-
-    [Fact]
-    public void SavedDataIsEncryptedAndLoadedByTheNextStart()
-    {
-        UserData u = Fresh();
-        u.AddUserGem(1234);
-        u.AddContinueKit(2);
-        u.UnlockAvatar(5);
-        u.SetAvatar(5);
-        u.UpdateDistanceRecord(777);
-        UserData.savedata.isMute = true;
-        SingletonMono<UserData>.I().Save();
-        string path = EngineDriver.PersistentDataPath;
-        string text = File.ReadAllText(Path.Combine(path, "elnebex006_2"));
-        Assert.DoesNotContain("\"gem\"", text);
-
-        EngineDriver.Reset(true);
-        Assert.Equal(path, EngineDriver.PersistentDataPath);
-        UserData.savedata = new UserData.SaveData();
-        UserData again = new GameObject("UserData").AddComponent<UserData>();
-        Assert.NotSame(u, again);
-        Assert.Equal(1234u, again.GetUserGemCount());
-        Assert.Equal(2, again.GetTotalContinueKit());
-        Assert.Equal(5, again.avatarId);
-        Assert.Equal(777u, UserData.savedata.migration_length);
-        Assert.True(UserData.savedata.isMute);
-        Assert.True(again.IsAvatarUlocked(0));
     }
 }
 

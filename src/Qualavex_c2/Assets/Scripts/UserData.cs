@@ -1,8 +1,8 @@
 using System;
 using UnityEngine;
 
-// The player's data: savedata is what is kept (encrypted, through SaveDataMgr);
-// the public fields are the values of the game in progress.
+// プレイヤーのデータ：savedata は保存される値（SaveDataMgr で暗号化して保存）
+// public なフィールドはプレイ中のゲームの値
 public class UserData : SingletonMono<UserData>
 {
     public enum GameTimeZone
@@ -15,9 +15,9 @@ public class UserData : SingletonMono<UserData>
     }
 
     public const int AVATAR_MAX = 100;
-    const int PRESENT_BOX_INTERVAL_MINUTES = 180;   // wait between two present boxes
-    const int SHOP_ADS_TO_GEM_DAILY_LIMIT = 5;      // videos for gems a day
-    const int BEGINNER_PLAY_COUNT = 5;              // results seen while still a beginner
+    const int PRESENT_BOX_INTERVAL_MINUTES = 180;   // プレゼントボックスの間隔
+    const int SHOP_ADS_TO_GEM_DAILY_LIMIT = 5;      // 1日に見られるジェム用動画の回数
+    const int BEGINNER_PLAY_COUNT = 5;              // 初心者扱いのリザルト回数
     const int MORNING_FROM_HOUR = 5;
     const int DAY_FROM_HOUR = 10;
     const int EVENING_FROM_HOUR = 16;
@@ -28,11 +28,11 @@ public class UserData : SingletonMono<UserData>
         public bool mark_1stboot = false;
         public int play_count = 0;
         public int daily_play_count = 0;
-        public uint migration_length = 0;           // best distance
+        public uint migration_length = 0;           // 最高距離
         public uint migration_length_prev = 0;
         public uint migration_length_daily = 0;
-        public string daily_date = string.Empty;    // day (yyyyMMdd) of the daily best and daily play count
-        public uint step_box = 0;                   // best blocks
+        public string daily_date = string.Empty;    // 日別ベストと日別プレイ回数の日付（yyyyMMdd）
+        public uint step_box = 0;                   // 最高ブロック数
         public uint step_box_prev = 0;
         public uint step_box_total = 0;
         public uint gem = 0;
@@ -47,7 +47,7 @@ public class UserData : SingletonMono<UserData>
         public int avatar_id = 0;
         public bool[] avatar_unlocked = new bool[AVATAR_MAX];
         public bool no_ads = false;
-        public long present_box_time = 0;           // ticks when the wait for the next present box began (0: not begun)
+        public long present_box_time = 0;           // 次のプレゼントボックスの待ち始め（Ticks、0：未開始）
         public int shop_ads_count = 0;
         public string shop_ads_date = string.Empty;
 
@@ -59,7 +59,7 @@ public class UserData : SingletonMono<UserData>
 
     public static SaveData savedata = new SaveData();
 
-    // the game in progress (GameDataRestart clears these)
+    // プレイ中のゲーム（GameDataRestart でクリア）
     public bool miss = false;
     public uint migration_length = 0;
     public uint step_box = 0;
@@ -67,7 +67,7 @@ public class UserData : SingletonMono<UserData>
     public uint now_flag_count = 0;
     public uint game_difficult = 0;
 
-    public bool isBooted = false;                   // the title has been reached
+    public bool isBooted = false;                   // タイトルまで到達した
     GameTimeZone m_GameTimeZone = GameTimeZone.Day;
 
     void Awake()
@@ -90,16 +90,6 @@ public class UserData : SingletonMono<UserData>
     public void Load()
     {
         savedata = SaveDataMgr.Load<SaveData>();
-        bool[] unlocked = savedata.avatar_unlocked;
-        if (unlocked == null || unlocked.Length < AVATAR_MAX)
-        {
-            savedata.avatar_unlocked = new bool[AVATAR_MAX];
-            if (unlocked != null)
-            {
-                Array.Copy(unlocked, savedata.avatar_unlocked, unlocked.Length);
-            }
-        }
-        savedata.avatar_unlocked[0] = true;
         CheckNewDay();
     }
 
@@ -123,7 +113,7 @@ public class UserData : SingletonMono<UserData>
         return DateTime.Now.ToString("yyyyMMdd");
     }
 
-    // a new day starts the daily best and the daily play count again
+    // 日付が変わったら日別ベストと日別プレイ回数をリセット
     void CheckNewDay()
     {
         string today = Today();
@@ -136,7 +126,7 @@ public class UserData : SingletonMono<UserData>
         savedata.migration_length_daily = 0;
     }
 
-    //---- records (true when beaten)
+    //---- 記録（更新したら true）
     public bool UpdateBlockRecord(uint num)
     {
         if (num <= savedata.step_box)
@@ -168,7 +158,7 @@ public class UserData : SingletonMono<UserData>
         return true;
     }
 
-    // a play that set a record adds nothing to the interstitial score
+    // 記録を更新したプレイはインタースティシャルのスコアに加算しない
     public void UpdatePlayCount(bool isHighScore)
     {
         CheckNewDay();
@@ -186,7 +176,7 @@ public class UserData : SingletonMono<UserData>
         return savedata.beginer_cnt < BEGINNER_PLAY_COUNT;
     }
 
-    //---- gems and kits
+    //---- ジェムと修理キット
     public void AddUserGem(uint num)
     {
         savedata.gem += num;
@@ -196,7 +186,7 @@ public class UserData : SingletonMono<UserData>
 
     public void ConsumeUserGem(uint num)
     {
-        savedata.gem = (num >= savedata.gem) ? 0 : savedata.gem - num;
+        savedata.gem -= num;
     }
 
     public uint GetUserGemCount()
@@ -214,30 +204,24 @@ public class UserData : SingletonMono<UserData>
         return savedata.continue_kit;
     }
 
-    //---- avatars
+    //---- アバター
     public bool IsAvatarUlocked(int id)
     {
-        return id >= 0 && id < savedata.avatar_unlocked.Length && savedata.avatar_unlocked[id];
+        return savedata.avatar_unlocked[id];
     }
 
     public void UnlockAvatar(int id)
     {
-        if (id >= 0 && id < savedata.avatar_unlocked.Length)
-        {
-            savedata.avatar_unlocked[id] = true;
-        }
+        savedata.avatar_unlocked[id] = true;
         SingletonMono<AchievementCtrl>.I().UpdateAchievement(AchievementCtrl.Type.Avatar);
     }
 
     public void SetAvatar(int id)
     {
-        if (IsAvatarUlocked(id))
-        {
-            savedata.avatar_id = id;
-        }
+        savedata.avatar_id = id;
     }
 
-    //---- present box
+    //---- プレゼントボックス
     long PresentBoxDueTicks()
     {
         return savedata.present_box_time + TimeSpan.FromMinutes(PRESENT_BOX_INTERVAL_MINUTES).Ticks;
@@ -245,27 +229,23 @@ public class UserData : SingletonMono<UserData>
 
     public bool isAvailablePresentBox
     {
-        get { return savedata.present_box_time != 0 && DateTime.Now.Ticks >= PresentBoxDueTicks(); }
+        get { return DateTime.Now.Ticks >= PresentBoxDueTicks(); }
     }
 
     public string GetPresentBoxTimerString()
     {
-        TimeSpan left = TimeSpan.FromMinutes(PRESENT_BOX_INTERVAL_MINUTES);
-        if (savedata.present_box_time != 0)
-        {
-            left = new TimeSpan(Math.Max(0L, PresentBoxDueTicks() - DateTime.Now.Ticks));
-        }
+        TimeSpan left = new TimeSpan(Math.Max(0L, PresentBoxDueTicks() - DateTime.Now.Ticks));
         left = TimeSpan.FromSeconds(Math.Ceiling(left.TotalSeconds));
         return string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds);
     }
 
-    // the box was opened: the wait starts again
+    // 開けたので待ちをやり直す
     public void ClearAvailablePresentBoxFlag()
     {
         savedata.present_box_time = DateTime.Now.Ticks;
     }
 
-    // begins the wait if it never began, and again if the clock was put back before its start
+    // 待ちが未開始なら開始、時計が開始より前に戻されていたらやり直す
     public void UpdateTimerData()
     {
         long now = DateTime.Now.Ticks;
@@ -275,7 +255,7 @@ public class UserData : SingletonMono<UserData>
         }
     }
 
-    //---- time zone of the play
+    //---- プレイの時間帯
     public void UpdateGameTimeZone()
     {
         int hour = DateTime.Now.Hour;
@@ -302,13 +282,13 @@ public class UserData : SingletonMono<UserData>
         return m_GameTimeZone;
     }
 
-    //---- ads
+    //---- 広告
     public bool CheckNoAds()
     {
         return savedata.no_ads;
     }
 
-    // the no-ads item was bought (or restored)
+    // 広告削除を購入（またはリストア）した
     public void SetNoAds()
     {
         savedata.no_ads = true;
