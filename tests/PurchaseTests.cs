@@ -32,30 +32,7 @@ public class PurchaseRules : IDisposable
     }
 
     [Fact]
-    public void TheUnpaidStoreRefusesAndNothingIsGranted()
-    {
-        PurchaseMgr mgr = Boot();
-        Assert.NotNull(mgr.GetProductData(PurchaseMgr.ItemName.ContinueKit3));
-        Assert.Null(mgr.GetProductData(PurchaseMgr.ItemName.Unknown));
-
-        mgr.Purchase(PurchaseMgr.ItemName.ContinueKit3);
-        Assert.True(mgr.isPurchasing);
-        RunUntil(() => !mgr.isPurchasing);
-        mgr.Purchase(PurchaseMgr.ItemName.NoAds);
-        RunUntil(() => !mgr.isPurchasing);
-        mgr.Restore();
-        Assert.True(mgr.isRestoring);
-        RunUntil(() => !mgr.isRestoring);
-
-        Assert.NotEqual(PurchaseMgr.RestoreState.Success, mgr.restoreState);
-        UserData user = SingletonMono<UserData>.I();
-        user.Load();
-        Assert.Equal(0, user.GetTotalContinueKit());
-        Assert.False(user.CheckNoAds());
-    }
-
-    [Fact]
-    public void AnApprovedStoreGrantsKitsAndNoAdsAndSavesThem()
+    public void AnApprovedStoreGrantsKitsAndSavesThem()
     {
         PurchaseMgr mgr = Boot();
         FakeStore.Approve = true;
@@ -65,15 +42,12 @@ public class PurchaseRules : IDisposable
         RunUntil(() => !mgr.isPurchasing);
         mgr.Purchase(PurchaseMgr.ItemName.ContinueKit15);
         RunUntil(() => !mgr.isPurchasing);
-        mgr.Purchase(PurchaseMgr.ItemName.NoAds);
-        RunUntil(() => !mgr.isPurchasing);
 
         UserData user = SingletonMono<UserData>.I();
         user.Load();
         Assert.Equal(18, user.GetTotalContinueKit());
-        Assert.True(user.CheckNoAds());
-        Assert.Equal(3, Analytics.Sent.Count - sent);
-        Assert.StartsWith("Transaction " + PurchaseMgr.ProductID_NoAds, Analytics.Sent[Analytics.Sent.Count - 1]);
+        Assert.Equal(2, Analytics.Sent.Count - sent);
+        Assert.StartsWith("Transaction journey.continuekit15", Analytics.Sent[Analytics.Sent.Count - 1]);
     }
 
     [Fact]

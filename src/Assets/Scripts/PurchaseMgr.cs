@@ -19,9 +19,9 @@ public class PurchaseMgr : SingletonMono<PurchaseMgr>, IStoreListener
         Failure,
     }
 
-    public const string ProductID_NoAds = "journey.noads";
-    public const string ProductID_ContinueKit3 = "journey.continuekit3";
-    public const string ProductID_ContinueKit15 = "journey.continuekit15";
+    const string ProductID_NoAds = "journey.noads";
+    const string ProductID_ContinueKit3 = "journey.continuekit3";
+    const string ProductID_ContinueKit15 = "journey.continuekit15";
 
     IStoreController m_Controller = null;
     IExtensionProvider m_Extensions = null;
@@ -108,10 +108,6 @@ public class PurchaseMgr : SingletonMono<PurchaseMgr>, IStoreListener
     // 購入開始（isPurchasingがfalseに戻るまでストアの応答待ち）
     public void Purchase(ItemName name)
     {
-        if (m_IsPurchasing)
-        {
-            return;
-        }
         Product product = GetProduct(name);
         if (product == null || !product.availableToPurchase)
         {
