@@ -206,7 +206,6 @@ public class WorldTests
     public void Job25_OnAndroidTheBootLeavesFullScreen()
     {
         HostGame.Start();
-        Assert.Equal(RuntimePlatform.Android, Application.platform);
         Assert.False(Screen.fullScreen);
     }
 

@@ -8,10 +8,6 @@ public class InterstitialNend : SingletonMono<InterstitialNend>
 	string AndroidApiKey = "YOUR_NEND_ANDROID_API_KEY";
 	[SerializeField]
 	string AndroidSpotId = "YOUR_NEND_ANDROID_SPOT_ID";
-	[SerializeField]
-	string iOSApiKey = "YOUR_NEND_IOS_API_KEY";
-	[SerializeField]
-	string iOSSpotId = "YOUR_NEND_IOS_SPOT_ID";
 
 	bool m_IsClose = true;
 	public bool isClosed {
@@ -36,16 +32,6 @@ public class InterstitialNend : SingletonMono<InterstitialNend>
 
 		// Sceneをまたいでも破棄しない
 		DontDestroyOnLoad(gameObject);
-	}
-
-	void OnDestroy()
-	{
-		if (m_Ad != null) {
-			m_Ad.AdLoaded -= OnFinishLoadInterstitialAd;
-			m_Ad.AdShown -= OnShowInterstitialAd;
-			m_Ad.AdClicked -= OnClickInterstitialAd;
-			m_Ad = null;
-		}
 	}
 
 	public void Request()

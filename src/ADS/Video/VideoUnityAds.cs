@@ -5,8 +5,6 @@ public class VideoUnityAds : SingletonMono<VideoUnityAds>
 {
 	[SerializeField]
 	string AndroidGameID = "YOUR_UNITYADS_ANDROID_GAME_ID";
-	[SerializeField]
-	string iOSGameID = "YOUR_UNITYADS_IOS_GAME_ID";
 
 	// 報酬付き動画のプレースメント
 	const string RewardedPlacementID = "rewardedVideo";
