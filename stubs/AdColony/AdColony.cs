@@ -5,8 +5,6 @@ using StubSupport;
 
 public class AdColonyAd
 {
-    public string zoneId;
-    public bool shown;
     public bool iapEnabled;
 }
 
@@ -77,7 +75,7 @@ public static class AdColony
         {
             s_Playing = false;
             SdkRunner.Print("[AdColony] video finished (" + zone_id + ")");
-            AdColonyAd ad = new AdColonyAd { zoneId = zone_id, shown = true };
+            AdColonyAd ad = new AdColonyAd();
             SdkRunner.Raise(OnVideoFinished, h => h(true));
             SdkRunner.Raise(OnVideoFinishedWithInfo, h => h(ad));
             if (v4vc)

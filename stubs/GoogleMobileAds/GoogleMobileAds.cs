@@ -45,11 +45,8 @@ namespace GoogleMobileAds.Api
 
         public class Builder
         {
-            readonly System.Collections.Generic.List<string> m_TestDevices = new System.Collections.Generic.List<string>();
-
             public Builder AddTestDevice(string deviceId)
             {
-                m_TestDevices.Add(deviceId);
                 return this;
             }
 

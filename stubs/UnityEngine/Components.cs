@@ -190,7 +190,7 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour, ITick
     {
-        [NonSerialized] float m_Left, m_OneShotLeft;
+        [NonSerialized] float m_Left;
         [NonSerialized] bool m_Playing, m_Paused;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -199,7 +199,7 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
-        public bool isPlaying { get { return (m_Playing && !m_Paused) || m_OneShotLeft > 0; } }
+        public bool isPlaying { get { return m_Playing && !m_Paused; } }
 
         public void Play()
         {
@@ -210,14 +210,7 @@ namespace UnityEngine
             time = 0;
             EngineDriver.Print("[Sound] Play " + clip.name + (loop ? " (loop)" : ""));
         }
-        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
-        public void PlayOneShot(AudioClip c, float volumeScale)
-        {
-            if (c == null || !isActiveAndEnabled) return;
-            m_OneShotLeft = Math.Max(m_OneShotLeft, c.length / Math.Max(0.01f, Math.Abs(pitch)));
-            EngineDriver.Print("[Sound] PlayOneShot " + c.name);
-        }
-        public void Stop() { m_Playing = m_Paused = false; m_OneShotLeft = 0; }
+        public void Stop() { m_Playing = m_Paused = false; }
         public void Pause() { if (m_Playing) m_Paused = true; }
 
         internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
@@ -226,7 +219,6 @@ namespace UnityEngine
         {
             if (AudioListener.pause) return;
             float real = (float)Time.Step;
-            m_OneShotLeft = Math.Max(0f, m_OneShotLeft - real);
             if (!m_Playing || m_Paused) return;
             m_Left -= real;
             if (m_Left <= 0)
