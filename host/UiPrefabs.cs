@@ -151,7 +151,7 @@ static class UiPrefabs
         var close = Btn("btnClose", go, null, ads.OnClickClose);
         Build.Set(ads, "m_Content", content);
         Build.Set(ads, "m_ColorCtrl", new List<GameObject> { filter, content, close });
-        ads.m_URLs.Add(new MetroAds.AppUrl { image = Resources.Load<Sprite>("ADS/metro_app"), android = "com.elnebex.houseapp", ios = "houseapp", weight = 1 });
+        ads.m_URLs.Add(new MetroAds.AppUrl { image = Resources.Load<Sprite>("ADS/metro_app"), android = "YOUR_HOUSE_APP_ANDROID_ID", ios = "YOUR_HOUSE_APP_IOS_ID", weight = 1 });
         return go;
     }
 }

@@ -90,9 +90,9 @@ public class MenuTests
         Assert.NotNull(GameObject.Find("/TitleScene/Canvas/HelpPage"));
         string opened = Do("click /TitleScene/Canvas/HelpPage/btnFacebook") + Do("click /TitleScene/Canvas/HelpPage/btnOtherApps")
             + Do("click /TitleScene/Canvas/HelpPage/btnTokusyohou");
-        Assert.Contains("[OpenURL] https://www.facebook.com/elnebex", opened);
-        Assert.Contains("[OpenURL] https://www.elnebex.com/", opened);
-        Assert.Contains("[OpenURL] https://www.elnebex.com/tokusyohou.html", opened);
+        Assert.Contains("[OpenURL] YOUR_FACEBOOK_URL", opened);
+        Assert.Contains("[OpenURL] YOUR_WEB_PAGE_URL", opened);
+        Assert.Contains("[OpenURL] YOUR_TOKUSYOHOU_URL", opened);
         Do("click /TitleScene/Canvas/HelpPage/btnClose");
         Assert.Null(GameObject.Find("/TitleScene/Canvas/HelpPage"));
         Assert.NotNull(GameObject.Find(Menu + "btnHelp"));
@@ -102,10 +102,10 @@ public class MenuTests
     [Fact]
     public void Job15_ReviewAndAppPlusLinksAndTheReviewAskAfterTheSeventhPlay()
     {
-        const string Review = "[OpenURL] https://play.google.com/store/apps/details?id=com.elnebex.journey";
+        const string Review = "[OpenURL] YOUR_REVIEW_PAGE_URL";
         ToMenu();
         Assert.Contains(Review, Do("click " + Menu + "btnFavorite"));
-        Assert.Contains("[OpenURL] https://play.google.com/store/apps/dev?id=elnebex", Do("click " + Menu + "btnAppPlus"));
+        Assert.Contains("[OpenURL] YOUR_ARTIST_PAGE_URL", Do("click " + Menu + "btnAppPlus"));
 
         UserData.savedata.play_count = 6;               // the seventh play asks for a review at Retry
         UserData.savedata.beginer_cnt = 5;

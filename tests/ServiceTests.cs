@@ -178,7 +178,7 @@ public class ServiceTests : IDisposable
         Assert.True(Logged("[AdMob] banner loaded"));
         Assert.False(Logged("[nend]"));
         Assert.False(Logged("[AdMob] banner shown"));
-        Assert.Contains("[OpenURL] https://play.google.com/store/apps/details?id=com.elnebex.houseapp", Do("click " + HouseAd + "/Content") + Do("wait 1"));
+        Assert.Contains("[OpenURL] https://play.google.com/store/apps/details?id=YOUR_HOUSE_APP_ANDROID_ID", Do("click " + HouseAd + "/Content") + Do("wait 1"));
         Assert.Null(GameObject.Find(HouseAd));
         Assert.True(Logged("[AdMob] banner shown smart at Bottom"));
         ToMenu(true);

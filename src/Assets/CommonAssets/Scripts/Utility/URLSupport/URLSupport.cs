@@ -1,13 +1,13 @@
 using UnityEngine;
 
-// The outside pages the game opens.
+// ゲームから開く外部ページ
 public static class URLSupport
 {
-    const string ReviewPageURL = "https://play.google.com/store/apps/details?id=com.elnebex.journey";
-    const string ArtistPageURL = "https://play.google.com/store/apps/dev?id=elnebex";
-    const string FacebookURL = "https://www.facebook.com/elnebex";
-    const string WebPageURL = "https://www.elnebex.com/";
-    const string TokusyohouURL = "https://www.elnebex.com/tokusyohou.html";
+    const string ReviewPageURL = "YOUR_REVIEW_PAGE_URL";
+    const string ArtistPageURL = "YOUR_ARTIST_PAGE_URL";
+    const string FacebookURL = "YOUR_FACEBOOK_URL";
+    const string WebPageURL = "YOUR_WEB_PAGE_URL";
+    const string TokusyohouURL = "YOUR_TOKUSYOHOU_URL";
 
     public static void JumpToReviewPage()
     {
@@ -29,7 +29,7 @@ public static class URLSupport
         Application.OpenURL(WebPageURL);
     }
 
-    // the page required by the law on specified commercial transactions
+    // 特定商取引法に基づく表記のページ
     public static void JumpToTokusyohou()
     {
         Application.OpenURL(TokusyohouURL);
