@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// One page of the shop's scroll view: an avatar id, or a repair-kit id (negative).
+// ショップのスクロールビューの1ページ：アバターID、または修理キットのID（負の値）
 public class ShopItem : MonoBehaviour
 {
     public int id;

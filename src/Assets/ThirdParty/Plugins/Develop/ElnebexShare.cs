@@ -1,7 +1,7 @@
 using System.IO;
 using UnityEngine;
 
-// Shares a text and the last screenshot through the device's share sheet (an Android ACTION_SEND intent).
+// テキストと最後のスクリーンショットを端末の共有シートで共有する（Android の ACTION_SEND インテント）
 public class ElnebexShare : SingletonMono<ElnebexShare>
 {
     const string ScreenshotFileName = "share_screenshot.png";
@@ -25,7 +25,7 @@ public class ElnebexShare : SingletonMono<ElnebexShare>
         get { return Path.Combine(Application.persistentDataPath, ScreenshotFileName); }
     }
 
-    // the engine writes the file relative to persistentDataPath
+    // エンジンは persistentDataPath からの相対パスに書き出す
     public void CaptureScreenshot()
     {
         if (File.Exists(screenshotPath))

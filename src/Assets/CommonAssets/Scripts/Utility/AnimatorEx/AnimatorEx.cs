@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Plays one state of an Animator (by its name in a layer) and tells when that state has played to its end.
+// Animator のステートを1つ（レイヤー内の名前で）再生し、最後まで再生し終えたかを返す
 public class AnimatorEx
 {
     Animator m_Animator;
@@ -26,7 +26,7 @@ public class AnimatorEx
         m_Animator.enabled = false;
     }
 
-    // nothing is playing, or the played state has reached its end
+    // 何も再生していないか、再生したステートが最後まで進んだ
     public bool isStable
     {
         get

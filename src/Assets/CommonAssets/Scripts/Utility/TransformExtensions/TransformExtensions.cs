@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Sets or adds one part of a Transform's position, scale or rotation.
+// Transform の位置・スケール・回転の一部だけを設定、または加算する
 public static class TransformExtensions
 {
     public static void SetLocalPosition(this Transform t, float x, float y, float z)

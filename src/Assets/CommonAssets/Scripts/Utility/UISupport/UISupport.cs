@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public static class UISupport
 {
-    // turns every canvas's touch input on or off (off while something must not be tapped)
+    // 全キャンバスのタッチ入力を有効・無効にする（タップさせたくない間は無効）
     public static void SetCanvasRaycasterEnable(bool enable)
     {
         foreach (GraphicRaycaster raycaster in Object.FindObjectsOfType<GraphicRaycaster>())
