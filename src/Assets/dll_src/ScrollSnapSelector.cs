@@ -52,7 +52,7 @@ public class ScrollSnapSelector : MonoBehaviour
 
 	float TargetX()
 	{
-		return pageCount == 0 ? content.anchoredPosition.x : -PageX(targetIndex);
+		return -PageX(targetIndex);
 	}
 
 	// 中央に最も近いページ
