@@ -226,4 +226,25 @@ public class WorldTests
         Assert.True(state.Is(1, 2) && !state.Is1stUpdate());
         Assert.Equal(0.2f, state.Time, 4);
     }
+
+    [Fact]
+    public void Job25_TStateLeavesTheOldStateByItsExitAndEntersTheNextFresh()
+    {
+        var state = new TState<int>();
+        string exits = "";
+        int enters = 0;
+        state.Add(0, () => enters++, () => state.Set(enters == 1 ? 1 : 2), () => exits += "0");
+        state.Add(1, null, null, () => exits += "1");
+        state.Update(0.1f);
+        Assert.Equal("0", exits);                       // the state left runs its exit, not the one entered
+
+        state.Update(0.3f);
+        state.Set(0);                                   // from outside: the time starts again
+        Assert.Equal(0f, state.Time);
+        state.Update(0.1f);                             // to 2, which has no functions
+        state.Update(0.1f);
+        state.Set(0);
+        state.Update(0.1f);
+        Assert.Equal(3, enters);                        // the state set again is entered again
+    }
 }

@@ -94,6 +94,7 @@ public class TState<T> where T : IComparable
         if (!m_StillUpdate)
         {
             m_1stUpdate = true;
+            m_Time = 0f;
         }
 
         if (m_LogPrint)
@@ -122,7 +123,10 @@ public class TState<T> where T : IComparable
 		//--------------------------------
 		// 該当ステートが無ければ処理しない
 		if (!m_Func.ContainsKey(m_State))
+		{
+			m_StillUpdate = false;
 			return;
+		}
 
 		if (m_1stUpdate && m_Func[m_State][0] != null)
 			m_Func[m_State][0]();
@@ -141,8 +145,8 @@ public class TState<T> where T : IComparable
 		{
 			if(m_Func.ContainsKey(m_State))
 			{
-				if (m_Func[m_State][2] != null)
-					m_Func[m_State][2]();
+				if (m_Func[oldState][2] != null)
+					m_Func[oldState][2]();
 
 				m_1stUpdate = true;
 			}
