@@ -174,6 +174,14 @@ public class GameLoopTests
         Assert.True(Logged("[Sound] Play soundeffectlab__strike1"));
         Do("wait 5");
         Assert.Equal("2", Shows("STAGE_Flag1/STAGE_BasePoint/Block_Flag/flag/number"));
+
+        var number = Go("STAGE_Flag1/STAGE_BasePoint/Block_Flag/flag/number").GetComponent<NumImgCtrl>();
+        number.SetVisible(false);                       // a hidden number stays hidden when it changes
+        number.Set(12);
+        var copy = Object.Instantiate(number.gameObject);   // and one made hidden starts hidden
+        Do("wait 1");
+        Assert.Equal("", HostGame.Shown(number.gameObject));
+        Assert.Equal("", HostGame.Shown(copy));
         NoException();
     }
 

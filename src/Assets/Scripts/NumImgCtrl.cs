@@ -188,7 +188,7 @@ public class NumImgCtrl : MonoBehaviour {
 		for( int i=0 ; i < m_NumObjects.Count ; i++ ) {
 			int val = colNum[i];
 			if( (val >= 0) || (i == 0) ) {
-				m_NumObjects[i].SetActive(true);
+				m_NumObjects[i].SetActive(m_IsVisible);
 				m_ChangeSpriteFunction( i, val );
 			} else {
 				m_NumObjects[i].SetActive(false);
