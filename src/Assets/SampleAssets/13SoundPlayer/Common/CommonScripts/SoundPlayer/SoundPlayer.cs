@@ -129,7 +129,7 @@ public class Audio
 	{
 		if( m_Source != null )
 		{
-			if(IsPlaying())
+			if(IsPlaying() || m_PauseFlag)
 			{
 				if(fadeTime <= 0.0f)
 				{
@@ -153,8 +153,11 @@ public class Audio
 	{
 		if( m_Source != null )
 		{
-			m_Source.Pause();
-			m_PauseFlag	= true;
+			if(IsPlaying())
+			{
+				m_Source.Pause();
+				m_PauseFlag	= true;
+			}
 		}
 	}
 
@@ -219,6 +222,12 @@ public class Audio
 			return m_Source.isPlaying;
 		}
 		return false;
+	}
+
+
+	public bool IsPaused()
+	{
+		return m_PauseFlag;
 	}
 
 
@@ -619,7 +628,7 @@ public class SoundPlayer
 	{
 		for (int i = 0; i < m_AudioList.Count; ++i)
 		{
-			if(!m_AudioList[i].IsPlaying())
+			if(!m_AudioList[i].IsPlaying() && !m_AudioList[i].IsPaused())
 			{
 				return i;
 			}
