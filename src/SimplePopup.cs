@@ -118,7 +118,7 @@ public class SimplePopup : MonoBehaviour
                 if (m_CurrAlpha < 1)
                 {
                     m_CurrAlpha += m_FadeSec > 0 ? Time.deltaTime / m_FadeSec : 1;
-                    if (m_CurrAlpha > 1)
+                    if (m_CurrAlpha >= 1)
                     {
                         m_CurrAlpha = 1;
                         //..Noボタン無しなら、タッチしたらコールバック.
@@ -188,6 +188,7 @@ public class SimplePopup : MonoBehaviour
     public void Open()
     {
         m_CurrAlpha = 0;
+        m_Ans = Answer.Waiting;
         SetAlpha( m_CurrAlpha );
         m_State.Set(State.Open);
     }
@@ -196,7 +197,7 @@ public class SimplePopup : MonoBehaviour
     /* クローズ. */
     public void Close()
     {
-        if( m_State.Is(State.Open) )
+        if( !m_State.Is(State.Open) )
         {
             return;
         }
