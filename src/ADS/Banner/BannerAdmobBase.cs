@@ -39,7 +39,7 @@ public class BannerAdmobBase : MonoBehaviour
 		Destroy();
 
 		// Create a banner ad. If the ad fails to load, AdMob will automatically try again.
-		string ID = AndroidBannerId;
+		string ID = Application.platform == RuntimePlatform.IPhonePlayer ? iOSBannerId : AndroidBannerId;
 		if (string.IsNullOrEmpty(ID) || ID == "unused") {
 			return;
 		}

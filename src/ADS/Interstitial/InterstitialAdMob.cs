@@ -32,7 +32,7 @@ public class InterstitialAdMob : SingletonMono<InterstitialAdMob>
 
 	public void Request()
 	{
-		string ID = AndroidInterstitialId;
+		string ID = Application.platform == RuntimePlatform.IPhonePlayer ? iOSInterstitialId : AndroidInterstitialId;
 
 		// 広告IDがNULLだったら表示しない
 		if (string.IsNullOrEmpty(ID) || ID=="unused") {
@@ -91,6 +91,7 @@ public class InterstitialAdMob : SingletonMono<InterstitialAdMob>
 		}
 
 		m_Interstitial.Destroy();
+		m_Interstitial = null;
 	}
 
 	// Returns an ad request with custom ad targeting.

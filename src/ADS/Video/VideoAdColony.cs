@@ -56,9 +56,15 @@ public class VideoAdColony : SingletonMono<VideoAdColony>
 		// 参考URL https://github.com/AdColony/AdColonyUnity/wiki#AdColonyManager
 		// AdColony.Application.version:It is recommended that version numbers follow the convention: "CFBundleShortVersionString.CFBundleVersion.buildNumber" (e.g. 1.1.1).
 		string app_version = Application.version;
-		m_AppID = AndroidAppID;
-		m_VideoZoneIDs = new List<string>(AndroidVideoZoneIDs);
-		m_V4VCZoneIDs = new List<string>(AndroidV4VCZoneIDs);
+		if (Application.platform == RuntimePlatform.IPhonePlayer) {
+			m_AppID = iOSAppID;
+			m_VideoZoneIDs = new List<string>(iOSVideoZoneIDs);
+			m_V4VCZoneIDs = new List<string>(iOSV4VCZoneIDs);
+		} else {
+			m_AppID = AndroidAppID;
+			m_VideoZoneIDs = new List<string>(AndroidVideoZoneIDs);
+			m_V4VCZoneIDs = new List<string>(AndroidV4VCZoneIDs);
+		}
 
 		List<string> LA = new List<string>();
 		LA.AddRange(m_VideoZoneIDs);
