@@ -506,6 +506,7 @@ public class ResultScene : MonoBehaviour
 		Sound.player.Play("decide__DM-CGS-28");
 		URLSupport.JumpToReviewPage();
 		UserData.savedata.reviewed_version = Application.version;
+		SingletonMono<UserData>.I().Save();
 	}
 
 	public void OnShop()

@@ -22,7 +22,7 @@ public class AutoStageCapture : MonoBehaviour {
 		string path = Application.dataPath + "/Resources/Stage/parts";
 		m_FileList.AddRange( Directory.GetFiles(path) );
 
-		m_FileList.RemoveAll(name=>name.EndsWith(".meta"));
+		m_FileList.RemoveAll(name=>!name.EndsWith(".prefab"));
 
 		for(int idx = 0;idx < m_FileList.Count;idx++) {
 			string item = m_FileList[idx].Substring( m_FileList[idx].IndexOf("Stage") );

@@ -378,7 +378,7 @@ public class ShopScene : MonoBehaviour
 			if( kv.Key == SingletonMono<UserData>.I().avatarId ) {
 				return index + 3;// 装備アイテムのインデックスは0～2だから、それに合わせる。
 			}
-			++index;
+			if( kv.Value.buyable ) ++index;
 		}
 		return 3;
 	}

@@ -147,6 +147,7 @@ public class AchievementCtrl : SingletonMono<AchievementCtrl> {
         {
             SingletonMono<ElnebexGameCenter>.I().UpdateAchivement(data.id, 100);
             m_Indexs[type]++;
+            UpdateAchievement(type);
         }
     }
 

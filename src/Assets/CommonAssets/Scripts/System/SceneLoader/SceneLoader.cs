@@ -31,7 +31,7 @@ public class SceneLoader : SingletonMono<SceneLoader>
 	}
 
 	public static bool isLoaded {
-		get {return loadProgress >= 0.9f;}
+		get {return loadProgress >= 1f;}
 	}
 	
 	public static void TransScene()
