@@ -57,6 +57,11 @@ public class MenuTests
     {
         ToMenu();
         Assert.NotNull(RunningSound());
+        Sound.player.PauseAll();                        // a paused sound keeps its source while others play
+        Sound.player.Play("kira");
+        Sound.player.Play("ng__DM-CGS-22");
+        Sound.player.ReplayAll();
+        Assert.NotNull(RunningSound());
         Do("click " + Menu + "btnSoundConfig");
         Do("wait 1");
         Assert.True(Sound.player.isMute);
