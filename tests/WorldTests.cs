@@ -96,6 +96,9 @@ public class WorldTests
         for (int i = 0; i < 30 && !Ground().Contains("BG_A_woods"); i++) Do("wait 1");
         Assert.Contains("BG_A_woods", Ground());
         Assert.True(mountain.position.x < x);
+        SingletonMono<UserData>.I().game_difficult = 15;               // from 16 Holland: one of its two grounds at a time
+        for (int i = 0; i < 30 && !Ground().Any(n => n.StartsWith("BG_E")); i++) Do("wait 1");
+        Assert.Single(Ground(), n => n.StartsWith("BG_E"));
 
         Do("key D");
         Do("wait 4");

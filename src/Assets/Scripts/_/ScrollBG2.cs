@@ -148,6 +148,7 @@ public class ScrollBG2 : MonoBehaviour
 
         int groupNum = difficulty_0toX / 8;
         while( groupNum >= groupList.Length ) groupNum -= groupList.Length;
+        while( prev >= groupList.Length ) prev -= groupList.Length;
         if( groupNum >= groupList.Length ) groupNum = groupList.Length - 1;
         currentGroup = groupList[groupNum];
 
@@ -537,6 +538,7 @@ public class ScrollBG2 : MonoBehaviour
             target.transform.SetPositionY( bottom + offsetY );
 
             activeList.Add( target );
+            break;
         }
     }
 
