@@ -300,8 +300,9 @@ using System;  // for Action
 
 		public void InitParam(SubState state=SubState.MoveLeft, float repetitive_distance=-1, float wait_time=0, float move_speed=20)
 		{
-			m_SubState = SubState.MoveLeft;
+			m_SubState = state;
 			m_RepetitiveDistance = repetitive_distance;
+			m_NowRepetitiveDistance = 0;
 			WAIT_TIME = wait_time;
 			MOVE_SPEED = move_speed;
 		}
