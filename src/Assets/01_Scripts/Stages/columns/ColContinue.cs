@@ -35,7 +35,7 @@ public class ColContinuePoint : MonoBehaviour
     }
 
     //------------------------------------------------------------
-    private void OnTriggerEnter2D(Collider2D col)
+    private void OnTriggerStay2D(Collider2D col)
     {
         switch(col.gameObject.tag)
         {
