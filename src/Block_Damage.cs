@@ -73,6 +73,8 @@ public class Block_Damage : MonoBehaviour {
 		if (m_rigid != null)
 		{
 			m_rigid.isKinematic = true;
+			m_rigid.velocity = Vector2.zero;
+			m_rigid.angularVelocity = 0;
 		}
 		if (m_Col != null)
 		{
@@ -87,7 +89,7 @@ public class Block_Damage : MonoBehaviour {
 		switch (coll.gameObject.tag)
 		{
 			case "Player":
-				if (m_State != State.Touched)
+				if (m_State == State.Default)
 				{
 					m_State = State.Touched;
 				}
@@ -103,7 +105,7 @@ public class Block_Damage : MonoBehaviour {
 		switch (coll.gameObject.tag)
 		{
 			case "Player":
-				if (m_State != State.Touched)
+				if (m_State == State.Default)
 				{
 					m_State = State.Touched;
 				}
@@ -113,7 +115,7 @@ public class Block_Damage : MonoBehaviour {
 
 				if(m_Dir < 0)
 					m_Dir = -1;
-				else if( m_Dir >= 1 )
+				else
 					m_Dir = 1;
 
 				m_State = State.Break;
@@ -142,7 +144,7 @@ public class Block_Damage : MonoBehaviour {
 
 				if(m_Dir < 0)
 					m_Dir = -1;
-				else if( m_Dir >= 1 )
+				else
 					m_Dir = 1;
 
 				m_State = State.Break;
@@ -166,7 +168,7 @@ public class Block_Damage : MonoBehaviour {
 
 				if(m_Dir < 0)
 					m_Dir = -1;
-				else if( m_Dir >= 1 )
+				else
 					m_Dir = 1;
 
 				transform.SetLocalPosition(transform.localPosition.x, -9000f, 0);
@@ -178,7 +180,7 @@ public class Block_Damage : MonoBehaviour {
 
 				if(m_Dir < 0)
 					m_Dir = -1;
-				else if( m_Dir >= 1 )
+				else
 					m_Dir = 1;
 
 				m_State = State.Break;

@@ -84,7 +84,7 @@ public class FlagJump : MonoBehaviour {
                 float addx = (RANDOM_RANGE * random1) - 15;
                 float addy = (RANDOM_RANGE * random2) - 15;
 
-                float posx = coll.transform.position.x;
+                float posx = coll.transform.position.x + addx;
                 float posy = coll.transform.position.y + 50 + addy;
 
                 Vector2 pos = new Vector2(posx, posy);
@@ -119,6 +119,8 @@ public class FlagJump : MonoBehaviour {
 		this.transform.SetParent (parent);
 
 		m_RigiComp.isKinematic = true;
+		m_RigiComp.velocity = Vector2.zero;
+		m_RigiComp.angularVelocity = 0;
 		m_RigiComp.gravityScale = 3;
 		this.transform.localPosition = ResetPos;
 		this.transform.localRotation = Quaternion.identity;

@@ -82,7 +82,7 @@ using System.Collections.Generic;
 						m_Rocks[i].m_Obj.transform.localPosition.y,
 						m_Rocks[i].m_Obj.transform.localPosition.z);
 					Vector3 pos = Camera.main.WorldToViewportPoint(m_Rocks[i].m_Obj.transform.position);
-					if( 1 > pos.x )
+					if( 1 > pos.x && m_Rocks[i].m_DelayTime <= 0 )
 						m_Rocks[i].m_Rigi.isKinematic = false;
 				}
 				
@@ -92,6 +92,8 @@ using System.Collections.Generic;
 						FALL_START_POS_TBL[i].x, FALL_START_POS_TBL[i].y, 1);
 					m_Rocks[i].m_IsFalling = false;
 					m_Rocks[i].m_Rigi.isKinematic = true;
+					m_Rocks[i].m_Rigi.velocity = Vector2.zero;
+					m_Rocks[i].m_Rigi.angularVelocity = 0;
 				}
 			}
 		}
@@ -106,7 +108,7 @@ using System.Collections.Generic;
 				if( m_Rocks[i].m_IsFalling )
 					continue;
 
-				int start_pos_index = Random.Range(0, m_Rocks.Count);
+				int start_pos_index = Random.Range(0, FALL_START_POS_TBL.Length);
 
 				m_Rocks[i].m_Obj.transform.SetParent(parent.transform);
 				m_Rocks[i].m_Obj.transform.SetLocalPosition(FALL_START_POS_TBL[start_pos_index].x, FALL_START_POS_TBL[start_pos_index].y, 1);
@@ -128,6 +130,8 @@ using System.Collections.Generic;
 						                   FALL_START_POS_TBL[i].x, FALL_START_POS_TBL[i].y, 1);
 					m_Rocks[i].m_IsFalling = false;
 					m_Rocks[i].m_Rigi.isKinematic = true;
+					m_Rocks[i].m_Rigi.velocity = Vector2.zero;
+					m_Rocks[i].m_Rigi.angularVelocity = 0;
 				}
 			}
 		}

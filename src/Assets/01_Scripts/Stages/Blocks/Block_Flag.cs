@@ -138,7 +138,7 @@ public class Block_Flag : MonoBehaviour
         rigid.isKinematic = false;
         Random.Range(0.0f, 1.0f );
         rigid.AddTorque( -250.0f * Random.Range(0.0f, 1.0f ) * dir, ForceMode2D.Force );
-        rigid.AddForce( Vector2.down * dir * 40000.0f, ForceMode2D.Force );
+        rigid.AddForce( Vector2.down * 40000.0f, ForceMode2D.Force );
         this.GetComponent<Collider2D>().enabled = false;
     }
 
@@ -183,7 +183,7 @@ public class Block_Flag : MonoBehaviour
                     {
                         this.m_Dir = -1;
                     }
-                    else if (1 <= this.m_Dir)
+                    else
                     {
                         this.m_Dir = 1;
                     }
@@ -210,6 +210,8 @@ public class Block_Flag : MonoBehaviour
         if ( m_rigid != null )
         { 
             m_rigid.isKinematic = true;
+            m_rigid.velocity = Vector2.zero;
+            m_rigid.angularVelocity = 0;
         }
         if ( m_Col != null )
         { 

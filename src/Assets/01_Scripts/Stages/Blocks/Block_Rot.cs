@@ -45,6 +45,7 @@ public class Block_Rot : Block_normal
     {
         base.ResetBlock();
 
+        time = 0.0f;
         ResetRot( this.gameObject );
 
 

@@ -328,7 +328,7 @@ void Awake()
                 {
                     m_Dir = -1;
                 }
-                else if (1 <= m_Dir)
+                else
                 {
                     m_Dir = 1;
                 }
@@ -354,7 +354,7 @@ void Awake()
                 {
                     m_Dir = -1;
                 }
-                else if (1 <= m_Dir)
+                else
                 {
                     m_Dir = 1;
                 }
@@ -385,7 +385,7 @@ void Awake()
                         {
                             m_Dir = -1;
                         }
-                        else if (1 <= m_Dir)
+                        else
                         {
                             m_Dir = 1;
                         }
@@ -425,7 +425,7 @@ void Awake()
                         {
                             m_Dir = -1;
                         }
-                        else if (1 <= m_Dir)
+                        else
                         {
                             m_Dir = 1;
                         }
@@ -458,7 +458,7 @@ void Awake()
                         {
                             m_Dir = -1;
                         }
-                        else if (1 <= m_Dir)
+                        else
                         {
                             m_Dir = 1;
                         }
@@ -485,7 +485,7 @@ void Awake()
                 {
                     m_Dir = -1;
                 }
-                else if (1 <= m_Dir)
+                else
                 {
                     m_Dir = 1;
                 }
@@ -508,6 +508,8 @@ void Awake()
         if ( m_rigid != null )
         { 
             m_rigid.isKinematic = true;
+            m_rigid.velocity = Vector2.zero;
+            m_rigid.angularVelocity = 0;
         }
         if ( m_Col != null )
         { 
