@@ -305,6 +305,7 @@ public class PlayerMgr : MonoBehaviour{
 		//	体をばらけさす
 		for( int i = 0, n = m_BreakedParts.Count; i < n; i++ ){
 			GameObject part = m_BreakedParts[i];
+			if( part.transform.parent != parent.transform ) continue;
             PlayerPartsAdditionalInfo info = part.GetComponent<PlayerPartsAdditionalInfo>();
             if (info == null) { continue; }
             float x = 0.0f;

@@ -96,7 +96,7 @@ public class StageBasePoint : MonoBehaviour
         Transform basePoint = transform.FindChild("STAGE_BasePoint");
         ListupNormalBlocks(basePoint);
 
-        m_NormalBlocks.Sort((a,b)=>(a.transform.position.x - b.transform.position.x <= 0 ? -1 : 1));
+        m_NormalBlocks.Sort((a,b)=>a.transform.position.x.CompareTo(b.transform.position.x));
     }
 
     /// <summary>
@@ -280,7 +280,7 @@ public class StageBasePoint : MonoBehaviour
             int checkEnd = idx + gemNum;
             for (int checkIdx = idx + 1; checkIdx < checkEnd; ++checkIdx)
             {
-                if (m_NormalBlocks[idx].activeSelf == false)
+                if (m_NormalBlocks[checkIdx].activeSelf == false)
                 {
                     Debug.Log("SetGemBloc(): !activeSelf");
                     break;

@@ -287,7 +287,7 @@ public class RunRULE : MonoBehaviour
 
     void UpdateRecordLine() {
         // ラインが存在しない時は処理を抜ける
-        if(UserData.savedata.migration_length_prev == 0) {
+        if(UserData.savedata.migration_length_prev == 0 && UserData.savedata.migration_length == 0) {
             return;
         }
 
