@@ -142,6 +142,8 @@ public class GameLoopTests
         Assert.False(block.GetComponent<Rigidbody2D>().isKinematic);
         Assert.False(block.GetComponent<Collider2D>().enabled);
         Assert.Equal("1", Shows(GameUi + "DropBoxPoint"));
+        var body = block.GetComponent<Rigidbody2D>();
+        Assert.NotEqual(Vector2.zero, body.velocity);
 
         var gem = Go("stage_01/STAGE_BasePoint/Block_03");
         gem.GetComponent<Block_normal>().ChangeBlock(Block_normal.BlockType.Gem);
@@ -156,6 +158,10 @@ public class GameLoopTests
         Assert.Equal("0", Shows(GameUi + "UserGemRoot/UserGemPoint"));
         Do("wait 3");
         Assert.Equal("1", Shows(GameUi + "UserGemRoot/UserGemPoint"));
+        for (int i = 0; i < 30 && !body.isKinematic; i++) Do("wait 0.5");   // its stage has gone by: set back, still
+        Assert.True(body.isKinematic);
+        Assert.Equal(Vector2.zero, body.velocity);
+        Assert.Equal(0f, body.angularVelocity);
         NoException();
     }
 
@@ -223,6 +229,23 @@ public class GameLoopTests
         Do("wait 0.1");
         Assert.False(block.activeSelf);
         Assert.True(Logged("[Sound] Play rock__umbrella_def3"));
+        var red = Object.FindObjectsOfType<Block_Damage>().First(b => b.gameObject.activeInHierarchy);
+        Do("collide enter " + HostGame.PathOf(rock.transform) + " " + HostGame.PathOf(red.transform));
+        Do("wait 0.1");
+        Assert.NotEqual(Vector2.zero, red.GetComponent<Rigidbody2D>().velocity);
+        red.ResetBlock();                                               // as its stage does when it has gone by
+        Assert.Equal(Vector2.zero, red.GetComponent<Rigidbody2D>().velocity);
+        Assert.Equal(0f, red.GetComponent<Rigidbody2D>().angularVelocity);
+        var bar = HostGame.Find("@Bar").transform;
+        var stage = bar.parent.parent.gameObject;
+        Object.FindObjectOfType<EnemyMgr>().SetEnemy(stage, bar.localPosition.x, 390, EnemyState.SubState.MoveRight);
+        var walker = Object.FindObjectsOfType<EnemyState>().First(e => e.transform.parent == bar.parent && e.transform.localPosition.x == bar.localPosition.x);
+        feet = HostGame.PathOf(walker.transform);
+        Do("collide stay " + feet + "/ColL @Bar");
+        Do("collide stay " + feet + "/ColR @Bar");
+        x = walker.transform.localPosition.x;
+        Do("wait 0.3");
+        Assert.True(walker.transform.localPosition.x > x);             // it starts the way it was set
         Do("collide enter Player EnemyMgr/Enemy(Clone)");
         Do("wait 0.1");
         Assert.True(user.miss);
@@ -233,11 +256,16 @@ public class GameLoopTests
     const string Popup = "/TitleScene/Canvas/ContinuePopup";
 
     // Continuing over blocks: the safe area rests on blocks, then a block comes into the seeker; a tap starts the run.
-    static void ContinueOnTheBlocks()
+    static void ContinueOnTheBlocks(bool seekerFirst = false)
     {
+        if (seekerFirst)
+        {
+            Do("trigger enter seek_continue_point @Bar");
+            Do("wait 0.1");
+        }
         Do("trigger stay seek_continue_point/seek_safe_area @Bar");
         Do("wait 0.1");
-        Do("trigger enter seek_continue_point @Bar");
+        if (!seekerFirst) Do("trigger enter seek_continue_point @Bar");
         Do("wait 0.1");
         Assert.NotNull(Go("/TitleScene/Canvas/ContinueMask"));
         Assert.NotNull(Go("Player/Player_graphic"));
@@ -305,7 +333,7 @@ public class GameLoopTests
         Do("wait 1.5");
         Assert.True(Logged("[AdColony] video shown (YOUR_ADCOLONY_ANDROID_V4VC_ZONE_ID, V4VC)"));
         Do("wait 5");
-        ContinueOnTheBlocks();
+        ContinueOnTheBlocks(true);                  // a block already in the seeker when the safe area rests on blocks
         Assert.False(SingletonMono<UserData>.I().miss);
 
         Do("offline");
