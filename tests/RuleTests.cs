@@ -272,6 +272,19 @@ public class Nex8TrackerRules
         AssertSent("addedToShippingCart", "[" + ItemJson + "]");
         t.BoughtItems("order1", 600, 0, 50, 48, items);
         AssertSent("boughtItems", "{\"eo\": \"order1\",\"ez\": 600,\"ed\": 0,\"ef\": 50,\"et\": 48,\"items\": [" + ItemJson + "]}");
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a comma before decimals
+        try
+        {
+            t.BoughtItems("say \"hi\"\\\n", 1.5, 0, 0, 0, items);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+        var bought = System.Text.Json.JsonDocument.Parse((string)AndroidJavaObject.Calls.FindLast(c => c.ClassName == Plugin).Args[0]).RootElement;
+        Assert.Equal("say \"hi\"\\\n", bought.GetProperty("eo").GetString());
+        Assert.Equal(1.5, bought.GetProperty("ez").GetDouble());
 
         Nex8Tracking.Member member = new Nex8Tracking.Member.Builder().SetSex(Nex8Tracking.Member.Sex.Female)
             .SetGeneration(Nex8Tracking.Member.Generation.Twenties).SetAccountId("u1").Build();

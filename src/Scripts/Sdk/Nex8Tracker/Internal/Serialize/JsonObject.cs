@@ -28,17 +28,21 @@ namespace Nex8Tracking.Internal.Serialize
             stringBuilder.Append("{");
             foreach (var keyValuePair in this.keyValuePairs)
             {
-                stringBuilder.Append("\"" + keyValuePair.Key + "\"");
+                stringBuilder.Append("\"" + Escape(keyValuePair.Key) + "\"");
                 stringBuilder.Append( ": " );
 
                 var value = keyValuePair.Value;
                 if (IsNumericValue(value))
                 {
-                    stringBuilder.Append(value);
+                    stringBuilder.Append(System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else if (value is string)
                 {
-                    stringBuilder.Append("\"" + value + "\"");
+                    stringBuilder.Append("\"" + Escape((string) value) + "\"");
+                }
+                else if (value == null)
+                {
+                    stringBuilder.Append("null");
                 }
                 else if (value is IJsonSerializer)
                 {
@@ -57,6 +61,34 @@ namespace Nex8Tracking.Internal.Serialize
         private static bool IsNumericValue(object value)
         {
             return value is int || value is float || value is double;
+        }
+
+        // JSON escapes for a quote, a backslash and control characters
+        private static string Escape(string value)
+        {
+            var stringBuilder = new StringBuilder();
+            foreach (char c in value)
+            {
+                switch (c)
+                {
+                    case '"': stringBuilder.Append("\\\""); break;
+                    case '\\': stringBuilder.Append("\\\\"); break;
+                    case '\n': stringBuilder.Append("\\n"); break;
+                    case '\r': stringBuilder.Append("\\r"); break;
+                    case '\t': stringBuilder.Append("\\t"); break;
+                    default:
+                        if (c < ' ')
+                        {
+                            stringBuilder.AppendFormat("\\u{0:x4}", (int) c);
+                        }
+                        else
+                        {
+                            stringBuilder.Append(c);
+                        }
+                        break;
+                }
+            }
+            return stringBuilder.ToString();
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Nex8Tracking.Internal.Serialize
         {
             if (this.Count == 0)
             {
-                return string.Empty;
+                return "[]";
             }
 
             var stringBuilder = new StringBuilder();
