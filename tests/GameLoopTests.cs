@@ -230,12 +230,13 @@ public class GameLoopTests
         Assert.False(block.activeSelf);
         Assert.True(Logged("[Sound] Play rock__umbrella_def3"));
         var red = Object.FindObjectsOfType<Block_Damage>().First(b => b.gameObject.activeInHierarchy);
+        var redBody = red.GetComponent<Rigidbody2D>();
         Do("collide enter " + HostGame.PathOf(rock.transform) + " " + HostGame.PathOf(red.transform));
         Do("wait 0.1");
-        Assert.NotEqual(Vector2.zero, red.GetComponent<Rigidbody2D>().velocity);
+        Assert.NotEqual(Vector2.zero, redBody.velocity);
         red.ResetBlock();                                               // as its stage does when it has gone by
-        Assert.Equal(Vector2.zero, red.GetComponent<Rigidbody2D>().velocity);
-        Assert.Equal(0f, red.GetComponent<Rigidbody2D>().angularVelocity);
+        Assert.Equal(Vector2.zero, redBody.velocity);
+        Assert.Equal(0f, redBody.angularVelocity);
         var bar = HostGame.Find("@Bar").transform;
         var stage = bar.parent.parent.gameObject;
         Object.FindObjectOfType<EnemyMgr>().SetEnemy(stage, bar.localPosition.x, 390, EnemyState.SubState.MoveRight);
@@ -255,7 +256,8 @@ public class GameLoopTests
 
     const string Popup = "/TitleScene/Canvas/ContinuePopup";
 
-    // Continuing over blocks: the safe area rests on blocks, then a block comes into the seeker; a tap starts the run.
+    // Continuing over blocks: the safe area rests on blocks, then a block comes into the seeker (or the block is in
+    // the seeker first); a tap starts the run.
     static void ContinueOnTheBlocks(bool seekerFirst = false)
     {
         if (seekerFirst)
