@@ -66,11 +66,11 @@ public class VideoAdColony : SingletonMono<VideoAdColony>
 			m_V4VCZoneIDs = new List<string>(AndroidV4VCZoneIDs);
 		}
 
-		List<string> LA = new List<string>();
-		LA.AddRange(m_VideoZoneIDs);
-		LA.AddRange(m_V4VCZoneIDs);
+		List<string> allZoneIDs = new List<string>();
+		allZoneIDs.AddRange(m_VideoZoneIDs);
+		allZoneIDs.AddRange(m_V4VCZoneIDs);
 		
-		AdColony.Configure(app_version, m_AppID, LA.ToArray());
+		AdColony.Configure(app_version, m_AppID, allZoneIDs.ToArray());
 	}
 
 	// Update is called once per frame
