@@ -129,7 +129,7 @@ namespace Nex8Tracking
 
         private static Internal.Serialize.JsonObject ToJsonObject<T>(T c) where T : Internal.Serialize.JsonObject
         {
-            return (Internal.Serialize.JsonObject) c;
+            return c;
         }
     }
 }
