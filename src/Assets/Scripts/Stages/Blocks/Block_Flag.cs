@@ -51,13 +51,13 @@ public class Block_Flag : MonoBehaviour
 
         //-------------------------------------------------------------------------
         //Tell me 「m_FlagObj」object & Component
-        m_FlagObj = this.gameObject.transform.FindChild("flag").gameObject as GameObject;
+        m_FlagObj = this.gameObject.transform.FindChild("flag").gameObject;
         if ( m_FlagObj == null )
         {
             Debug.Log("Not found 「m_FlagObj」");
         }
 
-        m_CompFlag = m_FlagObj.GetComponent<FlagJump>() as FlagJump;
+        m_CompFlag = m_FlagObj.GetComponent<FlagJump>();
         if ( m_CompFlag == null )
         {
             Debug.Log("Not found 「m_CompFlag」");
@@ -65,8 +65,8 @@ public class Block_Flag : MonoBehaviour
         //-------------------------------------------------------------------------
 
         ResetPos = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y, this.transform.localPosition.z);
-        m_Col  = this.GetComponent<Collider2D>()  as Collider2D;
-        m_rigid = this.GetComponent<Rigidbody2D>() as Rigidbody2D;
+        m_Col  = this.GetComponent<Collider2D>();
+        m_rigid = this.GetComponent<Rigidbody2D>();
     }
 
     private void Update()

@@ -127,8 +127,8 @@ void Awake()
     void Start_internal()
     {
         ResetPos = new Vector3(this.transform.localPosition.x, this.transform.localPosition.y, this.transform.localPosition.z);
-        m_Col = this.GetComponent<Collider2D>() as Collider2D;
-        m_rigid = this.GetComponent<Rigidbody2D>() as Rigidbody2D;
+        m_Col = this.GetComponent<Collider2D>();
+        m_rigid = this.GetComponent<Rigidbody2D>();
 
         //-------------------------------------------------------------------------
         //二次元ライン用のエンドポイントを用意する
@@ -147,7 +147,7 @@ void Awake()
             GameObject seach = GameObject.Find("UserGemPoint");
             if ( seach != null )
             {
-                GemCounter = seach.GetComponent<GemCounter>() as GemCounter;
+                GemCounter = seach.GetComponent<GemCounter>();
 
                 if ( GemCounter == null )
                 {
@@ -156,7 +156,7 @@ void Awake()
             }
         }
 
-        m_ImageCompo = this.GetComponent<SpriteRenderer>() as SpriteRenderer;
+        m_ImageCompo = this.GetComponent<SpriteRenderer>();
 
         if ( m_ResourcesSprite.Count <= 0 )
         {

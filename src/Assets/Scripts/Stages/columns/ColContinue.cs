@@ -8,7 +8,7 @@ public class ColContinuePoint : MonoBehaviour
 
     void Start()
     {
-        m_SafeCol = this.gameObject.transform.FindChild("seek_safe_area").gameObject.GetComponent<ColSafeArea>() as ColSafeArea;
+        m_SafeCol = this.gameObject.transform.FindChild("seek_safe_area").gameObject.GetComponent<ColSafeArea>();
         if ( m_SafeCol == null )
         {
             Debug.Log("Notfound component ColSafeArea");
