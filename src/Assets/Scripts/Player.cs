@@ -72,7 +72,7 @@ public class PlayerMgr : MonoBehaviour{
 
 		m_ProtectDamageNum = 0;
 		{
-			m_LandingEffect = (GameObject)Instantiate(prefabLandingEffect);
+			m_LandingEffect = Instantiate(prefabLandingEffect);
 		}
 	}
 
@@ -370,7 +370,7 @@ public class PlayerMgr : MonoBehaviour{
 	
 	void PlayDamageEffect(Vector3 pos){
 		//ダメージエフェクト生成
-		GameObject obj = (GameObject)Instantiate(prefabDamageEffect);
+		GameObject obj = Instantiate(prefabDamageEffect);
 		obj.transform.position = pos;
 	}
 	

@@ -45,7 +45,7 @@ using System.Collections.Generic;
 				Debug.Log (@"Not found 「resTemp」");
 
 			for (int i=0; i<ENEMY_MAX; i++) {
-				GameObject enemy_obj = Instantiate (resTemp) as GameObject;
+				GameObject enemy_obj = Instantiate (resTemp);
 
 				if (enemy_obj == null)
 					Debug.LogError (@"Not found 「m_Obj」");

@@ -50,7 +50,7 @@ using System.Collections.Generic;
 			for (int i=0; i<FALL_ROCK_MAX; i++) {
 				GameObject rocks = Instantiate(resTemp
 				                               ,new Vector3(FALL_START_POS_TBL[i].x, FALL_START_POS_TBL[i].y, 1)
-				                               ,Quaternion.identity) as GameObject;
+				                               ,Quaternion.identity);
 				
 				if( rocks == null )
 					Debug.Log(@"Not found 「m_Obj」");
