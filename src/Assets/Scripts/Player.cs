@@ -267,29 +267,29 @@ public class PlayerMgr : MonoBehaviour{
 			
 			HingeJoint2D[] hingeArray = child.GetComponents<HingeJoint2D>();
 			if( hingeArray != null ){
-				foreach( HingeJoint2D region in hingeArray ){
-					region.enabled = false;
+				foreach( HingeJoint2D joint in hingeArray ){
+					joint.enabled = false;
 				}
 			}
 
             SpringJoint2D[] springjoin2D = child.GetComponents<SpringJoint2D>();
             if (springjoin2D != null) {
-                foreach (SpringJoint2D region in springjoin2D) {
-                    region.enabled = false;
+                foreach (SpringJoint2D joint in springjoin2D) {
+                    joint.enabled = false;
                 }
             }
 
             SliderJoint2D[] slider = child.GetComponents<SliderJoint2D>();
             if (slider != null) {
-                foreach (SliderJoint2D region in slider) {
-                    region.enabled = false;
+                foreach (SliderJoint2D joint in slider) {
+                    joint.enabled = false;
                 }
             }
 
             Animator[] animator = child.GetComponents<Animator>();
             if (animator != null) {
-                foreach (Animator region in animator) {
-                    region.enabled = false;
+                foreach (Animator anim in animator) {
+                    anim.enabled = false;
                 }
             }
 
