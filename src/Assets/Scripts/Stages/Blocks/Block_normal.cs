@@ -198,9 +198,9 @@ void Awake()
         {
             if ( myTrail != null && myTrail.activeSelf )
             {
-                var android_lr = myTrail.GetComponent<LineRenderer> ();
-                android_lr.SetPosition(1, LineRendEndObj.transform.position);
-                android_lr.SetPosition(0, new Vector3(
+                var lr = myTrail.GetComponent<LineRenderer> ();
+                lr.SetPosition(1, LineRendEndObj.transform.position);
+                lr.SetPosition(0, new Vector3(
                     this.transform.position.x,
                     this.transform.position.y,
                     this.transform.position.z + 1
