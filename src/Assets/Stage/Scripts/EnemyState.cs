@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System;  // for Action
+using System;
 
 		public class EnemyState : MonoBehaviour {
 
