@@ -1,4 +1,4 @@
-// Job 24 driven through the host's start: the AutoStageCapture scene captures every stage part to Patterns/NAME.png.
+// The stage capture tool driven through the host's start: the AutoStageCapture scene captures every stage part to Patterns/NAME.png.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 1-8 driven through the host's start as a player would: typed commands, then what is shown or saved.
+// The boot, the title's setup and the run driven through the host's start as a player would: typed commands, then what is shown or saved.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

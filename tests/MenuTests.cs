@@ -1,4 +1,4 @@
-// Jobs 12-15 and 17 driven through the host's start as a player would: pause, sound, help, review/App+ links, share.
+// The title's menu driven through the host's start as a player would: pause, sound, help, review/App+ links, share.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Job 9 driven through the host's start as a player would: the result screen after a run, then Retry.
+// The result screen after a run, then Retry, driven through the host's start as a player would.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

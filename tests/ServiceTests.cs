@@ -1,4 +1,4 @@
-// Jobs 16, 18 and 19 driven through the host's start as a player would: achievements and ranking, the no-ads
+// The services driven through the host's start as a player would: achievements and ranking, the no-ads
 // purchase and restore, the ads (banners by language, interstitial, video, house ads).
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 10 and 11 driven through the host's start as a player would: the shop, and the present box.
+// The shop and the present box driven through the host's start as a player would.
 using System;
 using System.Globalization;
 using System.Linq;

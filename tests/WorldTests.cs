@@ -1,4 +1,4 @@
-// Jobs 20-22 and 25 driven through the host's start as a player would: save data across starts, the background,
+// Driven through the host's start as a player would: save data across starts, the background,
 // the Config scene, and the small behaviours (number displays, turning and moving parts, effects, the star sound).
 using System.IO;
 using System.Linq;
