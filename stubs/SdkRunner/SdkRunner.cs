@@ -76,8 +76,7 @@ namespace StubSupport
 
         void Update()
         {
-            Job[] jobs = m_Jobs.ToArray();
-            foreach (Job job in jobs)
+            foreach (Job job in m_Jobs.ToArray())
             {
                 if (--job.Frames > 0 || (job.Until != null && !job.Until()))
                 {
