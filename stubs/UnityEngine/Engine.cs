@@ -291,7 +291,7 @@ namespace UnityEngine
 
         internal static void SetParent(Transform t, Transform p, bool worldStays)
         {
-            if (p == t.m_Parent && (object)p == (object)t.m_Parent) return;
+            if ((object)p == (object)t.m_Parent) return;
             if (p != null && p.IsChildOf(t)) { Debug.LogError("Cannot set the parent of " + t.name + " to one of its children."); return; }
             var go = t.m_GameObject;
             bool was = go.activeInHierarchy;
