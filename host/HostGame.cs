@@ -89,41 +89,41 @@ public static class HostGame
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
 
-    static void Run(string[] a)
+    static void Run(string[] words)
     {
-        if (a.Length == 0 || a[0].StartsWith("#")) return;
-        switch (a[0])
+        if (words.Length == 0 || words[0].StartsWith("#")) return;
+        switch (words[0])
         {
         case "wait":
-            EngineDriver.Run(a.Length > 1 ? Num(a[1]) : 1f);
+            EngineDriver.Run(words.Length > 1 ? Num(words[1]) : 1f);
             break;
         case "click":
-            var target = Find(a[1]);
-            if (target != null && !EngineDriver.Click(target)) Print("click refused: " + a[1]);
+            var target = Find(words[1]);
+            if (target != null && !EngineDriver.Click(target)) Print("click refused: " + words[1]);
             break;
         case "tap":
-            EngineDriver.Tap(a.Length > 2 ? new Vector2(Num(a[1]), Num(a[2])) : new Vector2(Screen.width / 2f, Screen.height / 2f));
+            EngineDriver.Tap(words.Length > 2 ? new Vector2(Num(words[1]), Num(words[2])) : new Vector2(Screen.width / 2f, Screen.height / 2f));
             var jump = GameObject.Find("/TitleScene/Canvas/JumpButton");
             if (jump != null) EngineDriver.Click(jump);
             break;
         case "key":
-            EngineDriver.Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true));
+            EngineDriver.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
             break;
         case "collide":
         case "trigger":
-            if (a.Length < 4 || !new[] { "enter", "stay", "exit" }.Contains(a[1]))
+            if (words.Length < 4 || !new[] { "enter", "stay", "exit" }.Contains(words[1]))
             {
-                Print("usage: " + a[0] + " enter|stay|exit PATH_A PATH_B");
+                Print("usage: " + words[0] + " enter|stay|exit PATH_A PATH_B");
                 break;
             }
-            var one = Find(a[2]);
-            var held = a[1] == "enter" ? null : s_Touching.Concat(s_Pending.Where(c => c.phase != "exit"))
-                .FirstOrDefault(c => c.a == one && a[3] == "@" + c.b.tag && c.trigger == (a[0] == "trigger"));
-            var other = held != null ? held.b : Find(a[3]);
-            if (one != null && other != null) s_Pending.Add(new Contact { trigger = a[0] == "trigger", phase = a[1], a = one, b = other });
+            var one = Find(words[2]);
+            var held = words[1] == "enter" ? null : s_Touching.Concat(s_Pending.Where(c => c.phase != "exit"))
+                .FirstOrDefault(c => c.a == one && words[3] == "@" + c.b.tag && c.trigger == (words[0] == "trigger"));
+            var other = held != null ? held.b : Find(words[3]);
+            if (one != null && other != null) s_Pending.Add(new Contact { trigger = words[0] == "trigger", phase = words[1], a = one, b = other });
             break;
         case "dialog":
-            if (!PlatformDialog.Press(a[1] == "ok")) Print("no dialog to press " + a[1]);
+            if (!PlatformDialog.Press(words[1] == "ok")) Print("no dialog to press " + words[1]);
             break;
         case "online":
             EngineDriver.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -132,16 +132,16 @@ public static class HostGame
             EngineDriver.Reachability = NetworkReachability.NotReachable;
             break;
         case "show":
-            var shown = FindAny(a[1]);
+            var shown = FindAny(words[1]);
             if (shown != null) Show(shown.transform, "");
             break;
         case "unload":
-            SceneManager.UnloadScene(a[1]);
+            SceneManager.UnloadScene(words[1]);
             break;
         case "quit":
             break;
         default:
-            Print("unknown command: " + a[0]);
+            Print("unknown command: " + words[0]);
             break;
         }
     }
