@@ -587,11 +587,11 @@ public class ShopScene : MonoBehaviour
 		for(int i=0; i<num; ++i){
 			var dist = Random.Range(0.0f, 20.0f);
 			var rad = Random.Range(0.0f, Mathf.PI*2.0f);
-			var sin = Mathf.Cos(rad);
-			var cos = Mathf.Sin(rad);
+			var cos = Mathf.Cos(rad);
+			var sin = Mathf.Sin(rad);
 			base_pos = start_pos;
-			base_pos.x += sin * dist;
-			base_pos.y += cos * dist;
+			base_pos.x += cos * dist;
+			base_pos.y += sin * dist;
 			
 			m_GemCounter.GetComponent<GemCounter>().ReqGem(base_pos, 0.0f, Mathf.PI*2.0f, 1.0f, 4.0f, 0.5f, 2.0f);
 		}
