@@ -196,7 +196,7 @@ public class ShopScene : MonoBehaviour
 		AdjustScrollViewPosition();
 
 		float _margin = -32;
-		float _LENGTH = (float)(3 + AvatarInfo.GetShopListCount() - 1) * (ShopItemSize_Kit + _margin);
+		float _LENGTH = (float)(KITS_NUM + AvatarInfo.GetShopListCount() - 1) * (ShopItemSize_Kit + _margin);
 		Vector2 pos = new Vector2(0, 0);
 		pos.x -= _LENGTH * 0.5f;
 
@@ -376,11 +376,11 @@ public class ShopScene : MonoBehaviour
 		int index = 0;
 		foreach( var kv in AvatarInfo.ItemList ) {
 			if( kv.Key == SingletonMono<UserData>.I().avatarId ) {
-				return index + 3;// 装備アイテムのインデックスは0～2だから、それに合わせる。
+				return index + KITS_NUM;// 装備アイテムのインデックスは0～2だから、それに合わせる。
 			}
 			if( kv.Value.buyable ) ++index;
 		}
-		return 3;
+		return KITS_NUM;
 	}
 
 	
@@ -538,11 +538,11 @@ public class ShopScene : MonoBehaviour
 			uint need_gem;
 			need_gem = 999999;
 			if( item_id == RepairKits1_ID ) {
-				need_gem = 2000;
+				need_gem = RepairKits1_GemPrice;
 			} else	if( item_id == RepairKits3_ID ) {
-				need_gem = 6000;
+				need_gem = RepairKits3_GemPrice;
 			} else	if( item_id == RepairKits15_ID ) {
-				need_gem = 24000;
+				need_gem = RepairKits15_GemPrice;
 			}
 
 			var byGem = item.transform.Find("byGem").gameObject;
