@@ -529,9 +529,9 @@ public class ShopScene : MonoBehaviour
 			button.interactable = enable;
 		} else {
 			GameObject item = m_ItemScaler[item_id];
-			GameObject image_byGem = item.transform.Find("image").gameObject;
+			GameObject image_go = item.transform.Find("image").gameObject;
 			// image.
-			var buy_button = image_byGem.GetComponent<UnityEngine.UI.Button>();
+			var buy_button = image_go.GetComponent<UnityEngine.UI.Button>();
 			buy_button.interactable = enable;
 			
 			// byGem.
