@@ -591,18 +591,18 @@ public class RunRULE : MonoBehaviour
 
         m_GamePoint += MOVE_SPEED;
 
-        float debugDistanceScore = m_GamePoint - (BASE_SCREEN_WIDTH * 0.5f - CHARACTER_POSTION_X);
-        if (debugDistanceScore<0)
+        float playerPosX = m_GamePoint - (BASE_SCREEN_WIDTH * 0.5f - CHARACTER_POSTION_X);
+        if (playerPosX<0)
         {
-            debugDistanceScore = 0;
+            playerPosX = 0;
         }
         // ポイント表示更新
-        uint debugDistance = DistanceToDistanceScore(debugDistanceScore);
+        uint distanceScore = DistanceToDistanceScore(playerPosX);
         m_DispPointComp.SetPoint(SingletonMono<UserData>.I().step_box + UserData.savedata.step_box_total);
         m_DispDistanceComp.SetPoint(SingletonMono<UserData>.I().migration_length);
 
         // 移動距離カウント
-        SingletonMono<UserData>.I().migration_length = debugDistance;
+        SingletonMono<UserData>.I().migration_length = distanceScore;
         UpdateRecordLine();
 
         // その他のスクロール
