@@ -83,8 +83,7 @@ public class TerritoryData : Singleton <TerritoryData>
             lotRnd = Random.Range(0f, 100f);
             if (lotRnd < gemRate)
             {
-                int num = Random.Range(gemNum >> 1, gemNum+1);
-                return num;
+                return Random.Range(gemNum >> 1, gemNum+1);
             }
             return 0;
 		}
