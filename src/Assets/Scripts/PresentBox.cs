@@ -181,7 +181,7 @@ public class PresentBox : MonoBehaviour {
             //..数に合わせて、宝石放出.
             for (int i = 0; i < ranGemCount; i++)
             {
-                m_GemCounter.ReqGem(gemPos, 0, 2 * (float)Mathf.PI, 0.5f, 3, 2, 2.5f);
+                m_GemCounter.ReqGem(gemPos, 0, 2 * Mathf.PI, 0.5f, 3, 2, 2.5f);
             }
 
             //..テキスト出現.
