@@ -684,10 +684,10 @@ public class TitleScene : MonoBehaviour
                 Vector3 dist = new Vector3(-m_ScrollDistanceX, 0, 0);
                 bool done = false;
 
-                m_CameraScrollCurveParam += Time.deltaTime * 3.1415927f * 0.5f;
-                if (m_CameraScrollCurveParam >= 3.1415927f * 0.5f)
+                m_CameraScrollCurveParam += Time.deltaTime * Mathf.PI * 0.5f;
+                if (m_CameraScrollCurveParam >= Mathf.PI * 0.5f)
                 {
-                    m_CameraScrollCurveParam = 3.1415927f * 0.5f;
+                    m_CameraScrollCurveParam = Mathf.PI * 0.5f;
                     done = true;
 
                 }
@@ -728,10 +728,10 @@ public class TitleScene : MonoBehaviour
                 Vector3 dist = new Vector3(0, 0, 0);
                 bool done = false;
 
-                m_CameraScrollCurveParam += Time.deltaTime * 3.1415927f * 0.5f;
-                if (m_CameraScrollCurveParam >= 3.1415927f * 0.5f)
+                m_CameraScrollCurveParam += Time.deltaTime * Mathf.PI * 0.5f;
+                if (m_CameraScrollCurveParam >= Mathf.PI * 0.5f)
                 {
-                    m_CameraScrollCurveParam = 3.1415927f * 0.5f;
+                    m_CameraScrollCurveParam = Mathf.PI * 0.5f;
                     done = true;
                 }
                 float cameraOffset = Mathf.Sin(m_CameraScrollCurveParam) * m_ScrollDistanceX - m_ScrollDistanceX;
