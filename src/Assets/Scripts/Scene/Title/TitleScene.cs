@@ -225,9 +225,9 @@ public class TitleScene : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            sw = !sw;
+            m_SpaceKeyPause = !m_SpaceKeyPause;
 
-            if (sw == true)
+            if (m_SpaceKeyPause == true)
             {
                 Time.timeScale = 0.0f;
             }
@@ -1626,7 +1626,7 @@ public class TitleScene : MonoBehaviour
         }
     }
 
-    bool sw = false;
+    bool m_SpaceKeyPause = false;
 
 
     //ショップ遷移のカメラスクロール用パラメータ
