@@ -907,8 +907,7 @@ public class TitleScene : MonoBehaviour
             break;
 
         case 2:
-            bool isHidden = m_ContinueDialog.isHidden;
-            if (isHidden == true)
+            if (m_ContinueDialog.isHidden == true)
             {
                 ContinuePopup.Answer answer = m_ContinueDialog.answer;
                 if(answer == ContinuePopup.Answer.Yes)
