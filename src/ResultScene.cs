@@ -136,7 +136,7 @@ public class ResultScene : MonoBehaviour
 		{
 			const string EventName = "OnAdsToGameContinue";
 			Dictionary<string, object> args = new Dictionary<string, object>();
-			args.Add("Continue", (int)(1));
+			args.Add("Continue", 1);
 			ElnebexAnalytics.CustomEvent(EventName, args);
 
 			UISupport.SetCanvasRaycasterEnable(false);
@@ -260,7 +260,7 @@ public class ResultScene : MonoBehaviour
 
 				const string EventName = "blocks";
 				Dictionary<string, object> args = new Dictionary<string, object>();
-				args.Add("high", (uint)SingletonMono<UserData>.I().step_box);
+				args.Add("high", SingletonMono<UserData>.I().step_box);
 				ElnebexAnalytics.CustomEvent(EventName, args);
 			}
 			m_NewRecord_Block.SetActive(isHighScore_BoxNum);
@@ -271,7 +271,7 @@ public class ResultScene : MonoBehaviour
 
 				const string EventName = "distance";
 				Dictionary<string, object> args = new Dictionary<string, object>();
-				args.Add("high", (uint)SingletonMono<UserData>.I().migration_length);
+				args.Add("high", SingletonMono<UserData>.I().migration_length);
 				ElnebexAnalytics.CustomEvent(EventName, args);
 			}
 			m_NewRecord_Distance.SetActive(isHighScore_Distance);
@@ -299,7 +299,7 @@ public class ResultScene : MonoBehaviour
 			UserData.savedata.flag_count = SingletonMono<UserData>.I().now_flag_count;
 			const string EventName = "flag";
 			Dictionary<string, object> args = new Dictionary<string, object>();
-			args.Add("reach", (uint)UserData.savedata.flag_count);
+			args.Add("reach", UserData.savedata.flag_count);
 			ElnebexAnalytics.CustomEvent(EventName, args);
 		}
 
