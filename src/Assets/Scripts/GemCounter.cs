@@ -75,7 +75,7 @@ public class GemCounter : MonoBehaviour
     {
         Camera middle = GameObject.Find("UICamera").GetComponent<Camera>();
         Camera world = GameObject.Find("2DCamera").GetComponent<Camera>();
-        m_ScaleWorldToUI = (float)(middle.orthographicSize) / (float)world.orthographicSize;
+        m_ScaleWorldToUI = middle.orthographicSize / world.orthographicSize;
     }
 
 
@@ -270,7 +270,7 @@ public class GemCounter : MonoBehaviour
 
 		// とりあえず最初は 9 表示で
 		GameObject num = transform.FindChild( "user_Distance_0" ).gameObject;
-		Image compo = num.GetComponent<Image>() as Image;
+		Image compo = num.GetComponent<Image>();
 		m_Numbers.Add( num );
 		m_Compo.Add( compo );
 
@@ -313,7 +313,7 @@ public class GemCounter : MonoBehaviour
 				// 足りない分を補えーい！
 				for (int loop = m_Numbers.Count; loop < dig; loop++) {
 					GameObject num = Instantiate (m_NumPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-					Image compo = num.GetComponent<Image> () as Image;
+					Image compo = num.GetComponent<Image> ();
 
 					num.transform.SetParent(transform);
 
