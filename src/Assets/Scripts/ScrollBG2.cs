@@ -496,9 +496,9 @@ public class ScrollBG2 : MonoBehaviour
         if( currentPartsList == null || !currentPartsList.ContainsKey( roll ) ) return;
 
         // 右下座標
-        var rightTop = Camera.main.ViewportToWorldPoint( m_ViewportRightBottom );
-        float right = rightTop.x;
-        float bottom = rightTop.y;
+        var rightBottom = Camera.main.ViewportToWorldPoint( m_ViewportRightBottom );
+        float right = rightBottom.x;
+        float bottom = rightBottom.y;
 
         int num = currentPartsList[roll].Count;
         var activeList = m_ActiveBG[roll];
