@@ -198,7 +198,7 @@ public class NumImgCtrl : MonoBehaviour {
 		// センタリング処理
 		if( m_Align == Align.Center ) {
 			int col2 = m_NumObjects.Count;
-			bool is_odd = ( ( col2 & 0x01 ) == 0x00 );
+			bool is_even = ( ( col2 & 0x01 ) == 0x00 );
 			float half_ofs = m_CenteringOffset * 0.5f;
 
 			// 最大位置を中央からオフセット
